@@ -1,0 +1,9 @@
+using UnityEngine;
+ 
+namespace I2.Loc
+{
+	public interface ILocalizationParamsManager
+	{
+		string GetParameterValue( string Param );
+	}
+}

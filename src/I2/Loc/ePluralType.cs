@@ -1,0 +1,7 @@
+namespace I2.Loc
+{
+	public enum ePluralType
+	{
+		Zero, One, Two, Few, Many, Plural
+	}
+}

@@ -1,0 +1,7 @@
+namespace I2.Loc
+{
+	public enum eSpreadsheetUpdateMode
+	{
+		None, Replace, Merge, AddNewTerms
+	}
+}

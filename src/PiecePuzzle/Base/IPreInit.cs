@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Base
+{
+    public interface IPreInit
+    {
+        public void PreInit();
+    }
+}

@@ -1,0 +1,9 @@
+namespace PiecePuzzle.Data
+{
+    public enum CategoryHaveState
+    {
+        NoHaveCategory,
+        NoHaveCollection,
+        HaveAll
+    }
+}

@@ -1,0 +1,8 @@
+namespace PiecePuzzle.Data
+{
+    public enum SaveDataType
+    {
+        UserInfo,
+        AdInfo
+    }
+}

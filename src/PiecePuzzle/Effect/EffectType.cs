@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Effect
+{
+    public enum EffectType
+    {
+        ClearBlockLand
+    }
+}

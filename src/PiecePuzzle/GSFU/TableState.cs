@@ -1,0 +1,8 @@
+namespace PiecePuzzle.GSFU
+{
+    public enum TableState
+    {
+        StageInfo,
+        SpecialStageInfo
+    }
+}

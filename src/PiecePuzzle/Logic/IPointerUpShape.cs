@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Logic
+{
+    public interface IPointerUpShape
+    {
+        void OnPointerUp();
+    }
+}

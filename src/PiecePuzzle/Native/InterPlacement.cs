@@ -1,0 +1,8 @@
+namespace PiecePuzzle.Native
+{
+    public enum InterPlacement
+    {
+        None,
+        DefaultInterstitial
+    }
+}

@@ -1,0 +1,8 @@
+namespace PiecePuzzle.Native
+{
+    public enum RewardPlacement
+    {
+        CoinReward,
+        CoinRewardx2,
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PiecePuzzle.RenneVio.Helper
+{
+    public enum StretchType
+    {
+        TopStretch, BottomStretch
+    }
+}

@@ -1,0 +1,8 @@
+namespace PiecePuzzle.Sound
+{
+    public enum SoundType
+    {
+        Bgm,
+        SFX
+    }
+}

@@ -1,0 +1,8 @@
+namespace PiecePuzzle.StageBuild
+{
+    public enum PieceEditMode
+    {
+        EditShape,
+        EditColor
+    }
+}

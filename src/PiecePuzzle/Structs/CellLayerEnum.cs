@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Structs
+{
+    public enum CellLayerEnum
+    {
+        Board, Shape, ShapeOnBoard, HintShape, PickingShape
+    }
+}

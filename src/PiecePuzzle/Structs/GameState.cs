@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Structs
+{
+    public enum GameState
+    {
+        None, Tutorial, Playing, Result, Cleared
+    }
+}

@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Structs
+{
+    public enum GoodsChangeType
+    {
+        CountUp, OncePunchScale
+    }
+}

@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Structs
+{
+    public enum LevelButtonState
+    {
+        Cleared, Challenging, Locked, NotUsed, Side
+    }
+}

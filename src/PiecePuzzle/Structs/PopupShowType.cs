@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Structs
+{
+    public enum PopupShowType
+    {
+        None, Common, ScaleUp, Updown
+    }
+}

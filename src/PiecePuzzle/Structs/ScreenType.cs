@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Structs
+{
+    public enum ScreenType
+    {
+        None, Title, SelectLevel, SelectStage, SpecialNoti, Ingame, Result
+    }
+}

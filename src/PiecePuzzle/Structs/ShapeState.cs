@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Structs
+{
+    public enum ShapeState
+    {
+        Landed, Dragging
+    }
+}

@@ -1,0 +1,8 @@
+namespace PiecePuzzle.Structs
+{
+    public enum ShopCellType
+    {
+        AdRemove,
+        Coin
+    }
+}

@@ -1,0 +1,7 @@
+namespace PiecePuzzle.Structs
+{
+    public enum StageColorType
+    {
+        None, Yellow, Blue, Red, Purple
+    }
+}

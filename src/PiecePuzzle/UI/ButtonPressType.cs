@@ -1,0 +1,7 @@
+namespace PiecePuzzle.UI
+{
+    public enum ButtonPressType
+    {
+        NotPressed, Pressed, WatchedVideo
+    }
+}

@@ -1,0 +1,9 @@
+using PiecePuzzle.Base;
+
+namespace PiecePuzzle.UI.Popup
+{
+    public class LoadingPopup: PopupBase
+    {
+        
+    }
+}

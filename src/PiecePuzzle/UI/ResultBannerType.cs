@@ -1,0 +1,9 @@
+namespace PiecePuzzle.UI
+{
+    public enum ResultBannerType
+    {
+        MpFreeCoin,
+        AdFreeCoin,
+        RemoveAds
+    }
+}

@@ -1,0 +1,8 @@
+namespace RenneVio.Patterns
+{
+    public interface IManagedObject
+    {
+        public void PreInit();
+        public void Release();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UiParticles
+{
+    public enum UiParticleRenderMode
+    {
+        Billboard,
+        StreachedBillboard,
+        Mesh
+    }
+}

@@ -1,0 +1,7 @@
+namespace frame8.Logic.Core.Interfaces
+{
+    public interface IInitializable8
+    {
+        void Init();
+    }
+}
