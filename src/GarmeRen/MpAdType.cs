@@ -1,8 +1,6 @@
 using GarmeRen;
-using GarmeRen.Ads;
 using PiecePuzzle;
 using PiecePuzzle.Base;
-using PiecePuzzle.Manager;
 using PiecePuzzle.Structs;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using FU.StringKey;
 using MP.BoomThrow.Native;
 using PiecePuzzle.Data;
 using PiecePuzzle.Effect;
@@ -9,7 +8,6 @@ using PiecePuzzle.Sound;
 using PiecePuzzle.Structs;
 using PiecePuzzle.UI.Popup;
 using PiecePuzzle.UI;
-using Stores.Net;
 using UnityEngine;
 using RenneVio.Patterns;
 using RenneVio.Sdb;
@@ -85,6 +83,7 @@ namespace PiecePuzzle
             {
                 NotificationManager.Instance.InitNotificationManager();
                 AdManager.Instance.InitAdManager();
+                StartCoroutine(GarmeRen.CrossPromotionManager_new.Instance.InitCrossPromotionMgr(false, downInter: false));
             }
 
             // 초기화

@@ -5,7 +5,6 @@ using PiecePuzzle.Sdb;
 using PiecePuzzle.StageBuild;
 using UnityEngine;
 using RenneVio;
-using RenneVio.ExtensionMethods;
 
 namespace PiecePuzzle.GSFU
 {

@@ -7,7 +7,7 @@ using PiecePuzzle.StageBuild;
 
 namespace PiecePuzzle.Grid
 {
-    public interface ITriGrid : IEnumerable
+    public interface ITriGrid : IEnumerable<RightTriPoint>
     {
         public int width { get; set; }
         public int height { get; set; }

@@ -10,10 +10,7 @@ using PiecePuzzle.Sound;
 using PiecePuzzle.Structs;
 using PiecePuzzle.Util;
 using UnityEngine;
-using RenneVio.Extensions.Attribute;
 using RenneVio.Extensions.Unity;
-using RenneVio.Json.NewtonSoft;
-using RenneVio.Json.NewtonSoft.Base;
 using RenneVio.Patterns;
 using RenneVio.Sdb;
 

@@ -8,7 +8,6 @@ using RedBlueGames.LiteFSM;
 
 using PiecePuzzle.Data;
 using PiecePuzzle.GSFU;
-using PiecePuzzle.Ingame;
 using PiecePuzzle.Native;
 using PiecePuzzle.Sdb;
 using PiecePuzzle.Sound;
@@ -173,6 +172,7 @@ namespace PiecePuzzle.Logic
             _gameBoard.PreInit();
             _solvingArea.PreInit();
             _tutoController.PreInit();
+            FindObjectOfType<ShapeInputController>().PreInit();
 
             InitStateMachine();
         }

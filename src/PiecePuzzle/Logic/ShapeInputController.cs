@@ -31,6 +31,8 @@ namespace PiecePuzzle.Logic
 
         public void Update()
         {
+            if (isMobile) TouchProcss_Mobile();
+            else TouchProcess_Editor();
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using PiecePuzzle.Util;
 using UnityEngine;
 using RenneVio.Sdb;
 using RenneVio.Patterns;
+using RenneVio.Util;
 
 namespace PiecePuzzle.Logic
 {

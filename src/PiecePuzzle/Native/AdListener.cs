@@ -1,5 +1,4 @@
 using System;
-using FU.StringKey;
 using PiecePuzzle.Data;
 using PiecePuzzle.Sdb;
 using PiecePuzzle.Sound;

@@ -1,4 +1,3 @@
-using MP.Utils;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 using VoxelBusters.Utility;

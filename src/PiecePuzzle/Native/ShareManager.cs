@@ -1,4 +1,3 @@
-using MP.Utils;
 using UnityEngine;
 using RenneVio.Patterns;
 

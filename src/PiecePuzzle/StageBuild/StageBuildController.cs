@@ -8,7 +8,6 @@ using PiecePuzzle.Logic;
 using PiecePuzzle.Structs;
 using PiecePuzzle.Util;
 using RenneVio.Attribute;
-using RenneVio.Extensions;
 using RenneVio.Extensions.Unity;
 using RenneVio.Sdb;
 using RenneVio.Util;

@@ -11,7 +11,6 @@ using RenneVio.Extensions.Unity;
 using RenneVio.Patterns;
 using RenneVio.Sdb;
 using RenneVio.Util;
-using RenneVio.View;
 
 namespace PiecePuzzle.UI
 {

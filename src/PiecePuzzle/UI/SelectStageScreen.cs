@@ -1,6 +1,5 @@
 using PiecePuzzle.Base;
 using PiecePuzzle.Data;
-using PiecePuzzle.Event;
 using PiecePuzzle.Native;
 using PiecePuzzle.Structs;
 using PiecePuzzle.UI.Popup;

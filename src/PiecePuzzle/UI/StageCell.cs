@@ -1,5 +1,5 @@
 using PiecePuzzle.Sound;
-using PiecePuzzle.Sys;
+using PiecePuzzle.Structs;
 using PiecePuzzle.UI.Popup;
 using PiecePuzzle.Util;
 using UnityEngine;

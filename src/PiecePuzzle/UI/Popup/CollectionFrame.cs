@@ -1,4 +1,5 @@
 using PiecePuzzle.Data;
+using PiecePuzzle.GSFU;
 using PiecePuzzle.Native;
 using PiecePuzzle.Sdb;
 using PiecePuzzle.Sound;

@@ -1,5 +1,4 @@
 using PiecePuzzle.Data;
-using PiecePuzzle.Effects;
 using PiecePuzzle.Native;
 using PiecePuzzle.Structs;
 

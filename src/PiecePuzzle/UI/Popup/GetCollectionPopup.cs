@@ -1,5 +1,4 @@
 using System.Collections;
-using FENLEVIA.Animation;
 using PiecePuzzle.Base;
 using PiecePuzzle.Native;
 using PiecePuzzle.Sound;

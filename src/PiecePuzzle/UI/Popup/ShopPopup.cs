@@ -1,7 +1,8 @@
 using System;
 using System.Collections;
 using DG.Tweening;
-using FENLEVIA.Native;
+using MP.Native;
+using PiecePuzzle.Base;
 using PiecePuzzle.Data;
 using PiecePuzzle.Native;
 using PiecePuzzle.Sdb;

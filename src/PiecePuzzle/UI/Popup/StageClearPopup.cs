@@ -26,7 +26,7 @@ namespace PiecePuzzle.UI.Popup
 			_stageSetting = SdbManager.GetSdbOrNull<StageSetting>();
 			_colorSetting = SdbManager.GetSdbOrNull<ColorSetting>();
 			_collectionSetting = SdbManager.GetSdbOrNull<CollectionSetting>();
-			_nextStageCell.PreInit();
+			_nextStageCell.PreInit(null);
 		}
 
 		public override IEnumerator ShowPopup(bool isShowCoinArea)

@@ -1,0 +1,8 @@
+namespace PiecePuzzle.StageBuild
+{
+    public enum StageEditMode
+    {
+        EditGrid,
+        EditPiece
+    }
+}

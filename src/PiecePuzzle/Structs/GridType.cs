@@ -1,0 +1,8 @@
+namespace PiecePuzzle.Structs
+{
+    public enum GridType
+    {
+        Triangle,
+        Diamond
+    }
+}

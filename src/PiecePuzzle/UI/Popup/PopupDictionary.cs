@@ -1,0 +1,10 @@
+using System;
+using PiecePuzzle.Structs;
+
+namespace PiecePuzzle.UI.Popup
+{
+    [Serializable]
+    public class PopupDictionary : SerializableDictionary<PopupType, PopupBase>
+    {
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the Facebook SDK's Facebook.Unity.FB: Init and ActivateApp are recorded.
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+
+    public delegate void HideUnityDelegate(bool isUnityShown);
+
+    public static class FB
+    {
+        public static bool IsInitialized { get; private set; }
+        public static int ActivateAppCount { get; private set; }
+
+        internal static void Reset()
+        {
+            IsInitialized = false;
+            ActivateAppCount = 0;
+        }
+
+        public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
+        {
+            IsInitialized = true;
+            onInitComplete?.Invoke();
+        }
+
+        public static void ActivateApp() => ActivateAppCount++;
+    }
+}
