@@ -67,8 +67,8 @@ namespace UnityEngine
 
         public static ILogger unityLogger { get; } = new Logger();
 
-        /// <summary>Setting PIECEPUZZLE_LOG=1 writes the game's log lines to stderr.</summary>
-        static bool Echo => unityLogger.logEnabled && Environment.GetEnvironmentVariable("PIECEPUZZLE_LOG") == "1";
+        /// <summary>Setting PIECEPUZZLE_LOG=1 writes the game's log lines to stderr (even after the game turns its logger off).</summary>
+        static bool Echo => Environment.GetEnvironmentVariable("PIECEPUZZLE_LOG") == "1";
 
         public static void Log(object message) { if (Echo) Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { if (Echo) Console.Error.WriteLine("Warning: " + message); }

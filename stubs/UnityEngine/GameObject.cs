@@ -28,7 +28,7 @@ namespace UnityEngine
             _components.Add(_transform);
             foreach (var t in components)
                 if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponentRaw(t);
-            if (register) EngineHost.Register(this, false);
+            if (register) EngineHost.Register(this, true);
         }
 
         public Transform transform => _transform;

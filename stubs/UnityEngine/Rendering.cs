@@ -78,7 +78,12 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        internal Sprite() { }
+        // a placeholder loaded from Resources is a blank 100x100 sprite pivoted at its centre
+        internal Sprite()
+        {
+            rect = new Rect(0, 0, 100, 100);
+            pivot = new Vector2(50, 50);
+        }
 
         public Rect rect { get; private set; }
         // in pixels from the rect's bottom-left, as Unity reports it

@@ -25,6 +25,11 @@ namespace PiecePuzzle.GSFU
 
         public static System.Action<CollectionDownData[]> loadAllCollectionsAction;
 
+        static CollectionSheetUtil()
+        {
+            CloudConnectorCore.processedResponseCallback.AddListener(LoadedAndParseData);
+        }
+
         public static void LoadAllCollections()
         {
             CloudConnectorCore.GetTable(_tableName, isDebug: false);

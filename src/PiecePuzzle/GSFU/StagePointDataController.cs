@@ -56,6 +56,11 @@ namespace PiecePuzzle.GSFU
         public static System.Action<StageGridData[]> _loadAllStagesAction;
         static System.Action<List<StageGridDataArray>, List<StageGridDataArray>> _loadAllTableAction;
 
+        static StageInfoSheetUtil()
+        {
+            CloudConnectorCore.processedResponseCallback.AddListener(LoadedAndParseData);
+        }
+
         public static void CheckRowAndUpdateData(Grid.ITriGrid saveGrid)
         {
             Debug.Log("Save TO Sheet~~!");

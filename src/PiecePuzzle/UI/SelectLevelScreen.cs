@@ -32,6 +32,8 @@ namespace PiecePuzzle.UI
         {
             base.ShowWill();
 
+            Singleton<Native.AdManager>.Instance.ShowBanner(false);
+
             var stageIdx = GlobalValue.selectSL.stageIdx;
             var levelCount = _stageSetting.allStageList[stageIdx].Count;
             var lastStageLevel = GameDataManager.userInfoCache.lastStageLevel;

@@ -34,7 +34,7 @@ namespace PiecePuzzle.UI.Popup
 			int nextStageIdx = GlobalValue.selectSL.stageIdx + 1;
 			if (nextStageIdx == _stageSetting.allStageList.Count)
 			{
-				Singleton<PopupManager>.Instance.PopHidePopup();
+				Singleton<PopupManager>.Instance.PopHidePopup(true);
 				yield break;
 			}
 			StageColorInfos curColorInfo = _colorSetting.stageColorDic[GameUtil.GetStageColor(nextStageIdx)];
@@ -75,6 +75,7 @@ namespace PiecePuzzle.UI.Popup
 		{
 			CancelInvoke(nameof(AutoDestroy));
 			yield return base.HidePopup();
+			Singleton<MP.BoomThrow.Native.NotificationManager>.Instance.ShowRateApp();
 		}
 	}
 }
