@@ -48,20 +48,30 @@ namespace PiecePuzzle.Host
             _last = new Snapshot();
         }
 
-        // the game's static fields back to their initial values (Singleton<T> caches through the closed types the game derives from)
+        static Dictionary<FieldInfo, object> _initialStatics;
+
+        // the game's static fields back to the values they had when first initialised (Singleton<T> caches through the closed types
+        // the game derives from); a plain C# singleton held in a readonly field gets the state of a new instance
         static void ResetStatics()
         {
             var types = GameAssembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToList();
             foreach (var t in types.ToArray())
                 for (var b = t.BaseType; b != null; b = b.BaseType)
                     if (b.IsGenericType && !b.ContainsGenericParameters && b.Assembly == GameAssembly && !types.Contains(b)) types.Add(b);
-            foreach (var t in types)
+            var fields = types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral).ToList();
+            if (_initialStatics == null)
             {
-                var fields = t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => !f.IsLiteral).ToArray();
-                if (fields.Length == 0) continue;
-                foreach (var f in fields.Where(f => !f.IsInitOnly)) f.SetValue(null, null);
-                t.TypeInitializer?.Invoke(null, null);
+                foreach (var t in types) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                _initialStatics = fields.Where(f => !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+            }
+            foreach (var pair in _initialStatics) pair.Key.SetValue(null, pair.Value);
+            foreach (var f in fields.Where(f => f.IsInitOnly && f.FieldType == f.DeclaringType && !f.FieldType.IsValueType))
+            {
+                var instance = f.GetValue(null);
+                var fresh = Activator.CreateInstance(f.FieldType, true);
+                foreach (var field in f.FieldType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    field.SetValue(instance, field.GetValue(fresh));
             }
         }
 

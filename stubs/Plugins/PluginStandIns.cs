@@ -23,7 +23,6 @@ public static class PluginStandIns
         OneSignal.Reset();
         NativeShare.Reset();
         PaperPlaneTools.Alert.Reset();
-        CloudConnectorCore.Reset();
     }
 
     // Runs the answer on the next frame of the player loop

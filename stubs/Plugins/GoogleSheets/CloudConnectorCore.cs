@@ -31,8 +31,6 @@ public static class CloudConnectorCore
         }
     }
 
-    internal static void Reset() => processedResponseCallback = new CallBackEventProcessed();
-
     public static void CreateObject(string jsonObject, string tableName, bool isDebug)
     {
         var row = JObject.Parse(jsonObject).Properties().ToDictionary(p => p.Name,
