@@ -239,7 +239,7 @@ namespace PiecePuzzle.Host
 
         static CollectionFrame CollectionFrame(Transform parent, string name)
         {
-            var frame = Make<CollectionFrame>(name, parent);
+            var frame = Make<CollectionFrame>(name, parent, typeof(Button));
             Set(frame, "_frameScale", 1f);
             Set(frame, "_frames", Frames(frame.transform));
             return frame;

@@ -284,6 +284,7 @@ namespace PiecePuzzle.Logic
                 {
                     _gameBoard.ShowHint(i);
                 }
+                UpdateRemainHintCount();
             }
         }
 
@@ -390,13 +391,10 @@ namespace PiecePuzzle.Logic
         {
             var userInfo = GameDataManager.userInfoCache;
             // 유저가 가진 조각의 개수
-            var userPieceCount = Mathf.Clamp(userInfo.coin / _commonSetting.hintCost, 0, _solvingArea.ShapeCount);
-
-            // 힌트 정보
-            var showHintIdx = _showHintIdx;
+            var userPieceCount = Mathf.Clamp(userInfo.coin / _commonSetting.hintCost, 0, _gameBoard.MaxGroupIdx - _showHintIdx);
 
             // 남은 힌트 개서 갱신
-            _remainHintCountText.text = $"{ userPieceCount - showHintIdx }";
+            _remainHintCountText.text = $"{ userPieceCount }";
         }
 
         //--------------------------------------------------------
