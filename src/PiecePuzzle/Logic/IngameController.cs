@@ -607,7 +607,7 @@ namespace PiecePuzzle.Logic
                     }
 
                     // 카테고리를 완성했는지 검사
-                    isCompleteCategory = userInfo.collectionDic[curCategory].Count >= collSdb.GetCategoryCount(curCategory);
+                    isCompleteCategory = _isGetCollection && userInfo.collectionDic[curCategory].Count >= collSdb.GetCategoryCount(curCategory);
                     // 카테고리를 완성하고 일으키는 이벤트
                     if (isCompleteCategory)
                     {
