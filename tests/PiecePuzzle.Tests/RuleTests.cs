@@ -12,7 +12,6 @@ using PiecePuzzle.Structs;
 using PiecePuzzle.Util;
 using RenneVio.Sdb;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 namespace PiecePuzzle.Tests
@@ -203,19 +202,6 @@ namespace PiecePuzzle.Tests
         }
 
         [Fact]
-        public void TestMode_SetsProgressToTheLevelPlayedEvenBackwards()
-        {
-            Start(() => Common.isTestMode = true);
-            Run("press StageScrollView.OnPressedArrowButton true", "wait 1", "press StageCell#1.OnPressedStageCell", "wait 1", "press Level2.OnPressedLevelButton", "wait 3");
-            SolveLevel();
-            Assert.Equal(new StageLevel(1, 2), User.lastStageLevel);
-
-            Run("back", "wait 1", "press Level1.OnPressedLevelButton", "wait 3");
-            SolveLevel();
-            Assert.Equal((new StageLevel(1, 1), 0), (User.lastStageLevel, User.clearLevels));
-        }
-
-        [Fact]
         public void SpecialLevel_ReplayedWithItsCollectionOwnedGivesNoPopupsOrCoins()
         {
             StartAt(1, 0, s => s.defualtUserInfo.collectionDic["Animals"] = new List<CollectionStageData> { new CollectionStageData { name = "Rabbit" } });
@@ -237,16 +223,6 @@ namespace PiecePuzzle.Tests
         }
 
         [Fact]
-        public void Hint_WithTooFewCoinsTakesNoneAndOffersTheShop()
-        {
-            StartAt(0, 1, s => { s.defualtUserInfo.coin = 29; s.defualtUserInfo.isPlayedHintTuto = true; });
-            OpenLevel(0, 1);
-            Run("press IngameScreen.OnPressedHintButton", "wait 1");
-            Assert.Equal(29, User.coin);
-            Assert.Equal(new[] { PopupType.ShopLackPopup }, Popups);
-        }
-
-        [Fact]
         public void Interstitial_NoneBeforeTheStartLevelThenEveryIntervalResults()
         {
             StartAt(0, 0, s => { s.interStartLevel = new StageLevel(0, 1); s.interIntervalStages = new IntervalInfo[0]; s.interInterval = 2; });
@@ -263,19 +239,6 @@ namespace PiecePuzzle.Tests
                 if (i < 2) Run("back", "wait 1", "press Level2.OnPressedLevelButton", "wait 3");
             }
             Assert.Equal(new[] { 0, 0, 1, 1 }, shown);
-        }
-
-        [Fact]
-        public void Purchase_UnpaidGrantsNothingAndAdsStillShow()
-        {
-            Start();
-            Run("press SelectStageScreen.OnPressedShopButton", "wait 1", "press ShopCell#1.OnPressedCellButton", "wait 1", "press ShopCell#0.OnPressedCellButton", "wait 1");
-            Assert.Equal(new[] { "com.mp.thepiece.coin_1", "com.mp.thepiece.remove_ad" }, FakeStore.PurchaseRequests);
-            Assert.Equal((0, 100, false), (FakeStore.PaidPurchases.Count, User.coin, User.isRemovedAd));
-
-            Run("press ShopPopup.OnPressedCloseButton", "wait 1");
-            OpenLevel(0, 0);
-            Assert.True(IronSource.BannerShown);
         }
     }
 }

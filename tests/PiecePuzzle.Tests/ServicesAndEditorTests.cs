@@ -222,7 +222,7 @@ namespace PiecePuzzle.Tests
             Assert.Matches("확인여부 : \\S+", shown);
             SolveLevel();
             Assert.Equal(ScreenType.Result, Screen);
-            Assert.Equal(new StageLevel(1, 2), User.lastStageLevel);
+            Assert.Equal((new StageLevel(1, 2), 0), (User.lastStageLevel, User.clearLevels));
         }
     }
 }
