@@ -257,10 +257,11 @@ namespace PiecePuzzle.Host
             {
                 o.AppendLine("game: " + controller.GetCurrState());
                 var shapes = Object.FindObjectsOfType<Shape>().Where(s => s.ShapeCellList != null).OrderBy(s => s.ShapeId).ToArray();
-                foreach (var s in shapes)
-                    o.AppendLine($"shape {s.ShapeId}{(s.ShapeCellList[0].IsLanded ? " landed" : "")}{(s.IsFakeShape ? " fake" : "")}: {string.Join(" ", s.ShapeCellList.Select(c => Xy(c.transform.position)))}");
                 var cells = Object.FindObjectsOfType<PiecePuzzle.Grid.RightTriGridCellBase>().Where(c => c.GetType() == typeof(PiecePuzzle.Grid.RightTriGridCellBase)
                     && c.CellEnabled && c.transform.parent.name == "boardRoot").ToArray();
+                // a shape is landed while board cells hold its id
+                foreach (var s in shapes)
+                    o.AppendLine($"shape {s.ShapeId}{(cells.Any(c => c.IsLanded && c.ShapeId == s.ShapeId) ? " landed" : "")}{(s.IsFakeShape ? " fake" : "")}: {string.Join(" ", s.ShapeCellList.Select(c => Xy(c.transform.position)))}");
                 o.AppendLine($"board: {cells.Count(c => c.IsLanded)}/{cells.Length} filled; free {string.Join(" ", cells.Where(c => !c.IsLanded).Select(c => Xy(c.transform.position)))}");
             }
             foreach (var text in Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && Visible(t.transform)))

@@ -28,24 +28,8 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
         public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) ? v?.ToString() : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) ? System.Convert.ToInt32(v) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Prefs.TryGetValue(key, out var v) ? System.Convert.ToSingle(v) : defaultValue;
         public static void SetString(string key, string value) => Set(key, value);
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
-
-        public static void DeleteKey(string key)
-        {
-            if (Prefs.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Prefs.Clear();
-            Save();
-        }
 
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Prefs, Formatting.Indented));
 

@@ -24,7 +24,6 @@ namespace UnityEngine.UI
         private readonly List<Vector2> _uvs = new List<Vector2>();
         private readonly List<int> _indices = new List<int>();
 
-        public int currentVertCount => _positions.Count;
 
         public void Clear()
         {
