@@ -160,8 +160,8 @@ namespace PiecePuzzle.Host
             Type type;
             if (candidates.Length == 0)
             {
-                // a static helper (e.g. the sheet loaders)
-                type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == who && t.IsAbstract && t.IsSealed)
+                // a static helper of the game (e.g. the sheet loaders)
+                type = GameAssembly.GetTypes().FirstOrDefault(t => t.Name == who && t.IsAbstract && t.IsSealed)
                     ?? throw new ArgumentException("no active " + who);
                 instance = null;
             }
