@@ -119,7 +119,7 @@ namespace PiecePuzzle.Host
             var boardCanvas = Go("GameBoardCanvas", screen.transform, typeof(CanvasScaler));
             var group = Make<CanvasRootObject>("GameBoardGroup", boardCanvas.transform);
             var board = Make<GameBoard>("GameBoard", group.transform);
-            Clips(board.gameObject, Clip("Clear", 1f));
+            Clips(board.gameObject, Clip("Clear", 1f, "0.3:PlayParticleBlocks"));
             var shapes = Go("Shapes", boardCanvas.transform).transform;
 
             // board, border and hint cells: a triangle 100 wide, 50 high
