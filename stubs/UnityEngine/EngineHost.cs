@@ -166,11 +166,10 @@ namespace UnityEngine
                 .SelectMany(g => g._components.OfType<T>()).ToArray();
         }
 
-        internal static void Register(GameObject go, bool wakeNow)
+        internal static void Register(GameObject go)
         {
             foreach (var t in go.GetComponentsInChildren<Transform>(true))
                 if (!_objects.Contains(t.gameObject)) _objects.Add(t.gameObject);
-            if (!wakeNow) return;
             var comps = go.GetComponentsInChildren<Behaviour>(true);
             if (_deferred != null) { _deferred.AddRange(comps); return; }
             foreach (var b in comps)

@@ -28,7 +28,7 @@ namespace UnityEngine
             _components.Add(_transform);
             foreach (var t in components)
                 if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponentRaw(t);
-            if (register) EngineHost.Register(this, true);
+            if (register) EngineHost.Register(this);
         }
 
         public Transform transform => _transform;

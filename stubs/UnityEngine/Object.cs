@@ -83,7 +83,7 @@ namespace UnityEngine
                 clone.transform.SetParent(parent, false);
                 if (worldPositionStays) clone.transform.position = pos;
             }
-            EngineHost.Register(clone, true);
+            EngineHost.Register(clone);
             return (T)map[original];
         }
     }
