@@ -10,6 +10,7 @@ using System.Text;
 using DG.Tweening;
 using PiecePuzzle.Data;
 using PiecePuzzle.Logic;
+using PiecePuzzle.StageBuild;
 using PiecePuzzle.UI;
 using PiecePuzzle.Structs;
 using PiecePuzzle.UI.Popup;
@@ -27,6 +28,7 @@ namespace PiecePuzzle.Host
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         static Vector2 _finger = new Vector2(540, 960);
         static Snapshot _last;
+        static readonly StringBuilder _seen = new StringBuilder();
 
         /// <summary>A fresh start, as a new process gives: statics, engine and plug-ins reset, scenes registered, SplashScene loaded.</summary>
         public static void Boot(Action configure = null)
@@ -41,11 +43,15 @@ namespace PiecePuzzle.Host
             UnityEngine.Random.InitState(0);
             _finger = new Vector2(540, 960);
             Scenes.Register();
+            // nothing in the game sets the sheet loaders' table actions: the host takes what they load and prints it
+            GSFU.StageInfoSheetUtil._loadAllStagesAction = rows => Received(rows);
+            GSFU.CollectionSheetUtil.loadAllCollectionsAction = rows => Received(rows);
             configure?.Invoke();
             EngineHost.RunRuntimeInitializeMethods(GameAssembly, true);
             EngineHost.LoadScene("SplashScene");
             EngineHost.RunRuntimeInitializeMethods(GameAssembly, false);
             _last = new Snapshot();
+            _seen.Clear();
         }
 
         static Dictionary<FieldInfo, object> _initialStatics;
@@ -77,7 +83,12 @@ namespace PiecePuzzle.Host
 
         public static void Tick(int frames = 1)
         {
-            for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Tick(FrameTime);
+            // what happened is noted frame by frame: a screen that comes and goes within one wait is seen too
+            for (int i = 0; i < frames && !EngineHost.QuitRequested; i++)
+            {
+                EngineHost.Tick(FrameTime);
+                Events(_seen);
+            }
         }
 
         public static void Wait(float seconds) => Tick(Mathf.Max(1, Mathf.RoundToInt(seconds * 60f)));
@@ -97,7 +108,9 @@ namespace PiecePuzzle.Host
                 if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
                 output.AppendLine("error: " + e.Message);
             }
-            Events(output);
+            Events(_seen);
+            output.Append(_seen);
+            _seen.Clear();
             return output.ToString();
         }
 
@@ -160,7 +173,7 @@ namespace PiecePuzzle.Host
             Type type;
             if (candidates.Length == 0)
             {
-                // a static helper of the game (e.g. the sheet loaders)
+                // a static helper of the game (the sheet loaders)
                 type = GameAssembly.GetTypes().FirstOrDefault(t => t.Name == who && t.IsAbstract && t.IsSealed)
                     ?? throw new ArgumentException("no active " + who);
                 instance = null;
@@ -173,13 +186,16 @@ namespace PiecePuzzle.Host
                     throw new ArgumentException("several " + who + " are active: " + string.Join(", ", candidates.Select(c => c.name)) + " (use " + who + "#n or a name)");
                 instance = candidates[index ?? 0];
                 type = instance.GetType();
-                // as the event system: nothing reaches a control under a non-interactable CanvasGroup or a disabled Button
-                var c = (MonoBehaviour)instance;
-                if (Bases(c.transform).Any(t => t.GetComponent<CanvasGroup>() is CanvasGroup g && !g.interactable) || c.GetComponent<Button>() is Button b && !b.interactable)
-                    throw new ArgumentException(c.name + " is not interactable now");
             }
 
-            foreach (var m in FindMethods(type, method).Where(m => instance != null || m.IsStatic))
+            var methods = FindMethods(type, method).Where(m => instance != null || m.IsStatic).ToArray();
+            if (methods.Length > 0 && !methods.Any(Pressable)) throw new ArgumentException(type.Name + "." + method + " is not a control's handler");
+            // as the event system: nothing reaches a control that is hidden, disabled or under a non-interactable CanvasGroup
+            var c = instance as MonoBehaviour;
+            if (c != null && !Reachable(SceneKit.Controls.TryGetValue((c, method), out var control) ? control : c.gameObject))
+                throw new ArgumentException(c.name + "." + method + ": its control is not interactable now");
+
+            foreach (var m in methods.Where(Pressable))
             {
                 if (!TryConvert(m.GetParameters(), args, out var values)) continue;
                 var result = m.Invoke(m.IsStatic ? null : instance, values);
@@ -190,6 +206,17 @@ namespace PiecePuzzle.Host
             }
             throw new ArgumentException("no method " + type.Name + "." + method + " takes (" + string.Join(" ", args) + ")");
         }
+
+        // what a finger or the editor's inspector reaches: the handlers of the scene's controls, StageBuildController's public methods,
+        // the sheet loaders' load calls; a public getter only reads
+        static bool Pressable(MethodInfo m) => m.IsPublic && (m.Name.StartsWith("get_") || (m.IsStatic
+            ? m.DeclaringType.Name.EndsWith("SheetUtil") && m.Name.StartsWith("Load") && !m.Name.StartsWith("Loaded")
+            : m.DeclaringType == typeof(StageBuildController) || m.Name != "OnPressedBackKey"
+              && new[] { "OnPressed", "OnPrssed", "OnChanged", "OnBeginDrag", "OnEndDrag" }.Any(m.Name.StartsWith)));
+
+        static bool Reachable(GameObject control) => control.activeInHierarchy && Visible(control.transform)
+            && !(control.GetComponent<Button>() is Button b && !b.interactable)
+            && !Bases(control.transform).Any(t => t.GetComponent<CanvasGroup>() is CanvasGroup g && !g.interactable);
 
         static IEnumerable<Type> Bases(Type t)
         {
@@ -204,8 +231,9 @@ namespace PiecePuzzle.Host
         static IEnumerable<MethodInfo> FindMethods(Type t, string name) =>
             t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).Where(m => m.Name == name);
 
-        // words to the parameters: numbers, bools, strings, enums by name, Vector2 from two numbers, a component by its GameObject's name,
-        // a new instance for a class with a parameterless constructor, a do-nothing callback for a delegate
+        // words to the parameters: numbers, bools, strings, enums by name, Vector2 from two numbers, a component by its GameObject's name
+        // (or the end of its path: GroupRoot/(0,1,0)), the event system's pointer data, a delegate by a pressable <Type>.<Method>, else
+        // a callback that prints what it receives
         static bool TryConvert(ParameterInfo[] ps, string[] args, out object[] values)
         {
             values = new object[ps.Length];
@@ -216,14 +244,15 @@ namespace PiecePuzzle.Host
                 {
                     var t = ps[i].ParameterType;
                     if (typeof(Delegate).IsAssignableFrom(t))
-                        values[i] = Expression.Lambda(t, Expression.Empty(), t.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType))).Compile();
+                        values[i] = a < args.Length && args[a].Contains('.') ? Handler(t, args[a++]) : Printer(t);
                     else if (t == typeof(Vector2)) { values[i] = new Vector2(float.Parse(args[a], Inv), float.Parse(args[a + 1], Inv)); a += 2; }
                     else if (a >= args.Length && ps[i].HasDefaultValue) values[i] = ps[i].DefaultValue;
-                    else if (t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null) values[i] = Activator.CreateInstance(t);
+                    else if (t == typeof(UnityEngine.EventSystems.PointerEventData)) values[i] = new UnityEngine.EventSystems.PointerEventData();
                     else if (typeof(Component).IsAssignableFrom(t))
                     {
-                        var name = args[a++];
-                        values[i] = Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name.Replace(" ", "") == name)?.GetComponent(t) ?? throw new ArgumentException();
+                        var name = "/" + args[a++];
+                        values[i] = Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => ("/" + FullPath(g.transform)).Replace(" ", "").EndsWith(name))?.GetComponent(t)
+                            ?? throw new ArgumentException();
                     }
                     else if (t.IsEnum) values[i] = Enum.Parse(t, args[a++], true);
                     else values[i] = Convert.ChangeType(args[a++], t, Inv);
@@ -235,6 +264,39 @@ namespace PiecePuzzle.Host
                 return false;
             }
         }
+
+        static string FullPath(Transform t) => t.parent == null ? t.name : FullPath(t.parent) + "/" + t.name;
+
+        // <Type>.<Method> of an active object, as a control would name it
+        static Delegate Handler(Type t, string name)
+        {
+            var dot = name.LastIndexOf('.');
+            var target = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == name.Substring(0, dot))
+                ?? throw new ArgumentException("no active " + name.Substring(0, dot));
+            var method = target.GetType().GetMethod(name.Substring(dot + 1), t.GetMethod("Invoke").GetParameters().Select(p => p.ParameterType).ToArray());
+            if (method == null || !Pressable(method)) throw new ArgumentException();
+            return Delegate.CreateDelegate(t, target, method);
+        }
+
+        // the game's caller that took what a sheet loader hands back is not here: the host prints it
+        static Delegate Printer(Type t)
+        {
+            var ps = t.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+            var print = typeof(Game).GetMethod(nameof(Received), BindingFlags.Static | BindingFlags.NonPublic);
+            return Expression.Lambda(t, Expression.Call(print, Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object))))), ps).Compile();
+        }
+
+        // the row count and each row's index and name, a list of tables as its rows
+        static void Received(params object[] values) => _seen.AppendLine("* received " + string.Join("; ", values.Select(v =>
+        {
+            var rows = Rows(v).ToArray();
+            return rows.Length + " rows" + string.Concat(rows.Select((r, n) => (n == 0 ? ": " : ", ")
+                + string.Join(" ", new[] { "index", "frameIndex", "stageName", "name" }.Select(f => r.GetType().GetField(f)?.GetValue(r)).Where(x => x != null))));
+        })));
+
+        static IEnumerable<object> Rows(object v) => v == null ? Enumerable.Empty<object>()
+            : v is IEnumerable list ? list.Cast<object>().SelectMany(Rows)
+            : v.GetType().GetField("dataArray")?.GetValue(v) is object table ? Rows(table) : new[] { v };
 
         static string Describe(object o) => o is IEnumerable e && !(o is string) ? "[" + string.Join(", ", e.Cast<object>()) + "]" : o?.ToString() ?? "null";
 
@@ -259,10 +321,11 @@ namespace PiecePuzzle.Host
                 var shapes = Object.FindObjectsOfType<Shape>().Where(s => s.ShapeCellList != null).OrderBy(s => s.ShapeId).ToArray();
                 var cells = Object.FindObjectsOfType<PiecePuzzle.Grid.RightTriGridCellBase>().Where(c => c.GetType() == typeof(PiecePuzzle.Grid.RightTriGridCellBase)
                     && c.CellEnabled && c.transform.parent.name == "boardRoot").ToArray();
-                // a shape is landed while board cells hold its id
+                // a shape is landed while board cells hold its id (the tutorial only holds a cell, no shape is there)
+                var held = cells.Where(c => c.IsLanded && shapes.Any(s => s.ShapeId == c.ShapeId)).ToArray();
                 foreach (var s in shapes)
-                    o.AppendLine($"shape {s.ShapeId}{(cells.Any(c => c.IsLanded && c.ShapeId == s.ShapeId) ? " landed" : "")}{(s.IsFakeShape ? " fake" : "")}: {string.Join(" ", s.ShapeCellList.Select(c => Xy(c.transform.position)))}");
-                o.AppendLine($"board: {cells.Count(c => c.IsLanded)}/{cells.Length} filled; free {string.Join(" ", cells.Where(c => !c.IsLanded).Select(c => Xy(c.transform.position)))}");
+                    o.AppendLine($"shape {s.ShapeId}{(held.Any(c => c.ShapeId == s.ShapeId) ? " landed" : "")}{(s.IsFakeShape ? " fake" : "")}: {string.Join(" ", s.ShapeCellList.Select(c => Xy(c.transform.position)))}");
+                o.AppendLine($"board: {held.Length}/{cells.Length} filled; free {string.Join(" ", cells.Except(held).Select(c => Xy(c.transform.position)))}");
             }
             foreach (var text in Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && Visible(t.transform)))
                 o.AppendLine(Path(text.transform) + ": " + text.text);
@@ -281,7 +344,8 @@ namespace PiecePuzzle.Host
             return true;
         }
 
-        static string Path(Transform t) => t.parent == null || t.parent.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+        // a canvas is left out: it holds every screen
+        static string Path(Transform t) => t.parent == null || t.parent.parent == null && t.parent.GetComponent<Canvas>() != null ? t.name : Path(t.parent) + "/" + t.name;
 
         // what happened since the last command: screens, popups, links, shares, alerts, ads, purchases, errors
         sealed class Snapshot
@@ -290,7 +354,7 @@ namespace PiecePuzzle.Host
             public readonly PopupType[] Popups = Object.FindObjectOfType<PopupManager>()?.PopupStack?.ToArray() ?? new PopupType[0];
             public readonly int Urls = Application.OpenedUrls.Count, Errors = Debug.Exceptions.Count;
             public readonly int Inters = IronSource.InterstitialsShown.Count, Videos = IronSource.RewardedVideosShown.Count;
-            public readonly int Purchases = UnityEngine.Purchasing.FakeStore.PurchaseRequests.Count;
+            public readonly int Purchases = UnityEngine.Purchasing.FakeStore.PurchaseRequests.Count, Sounds = AudioSource.PlayedLog.Count;
             public readonly object Share = NativeShare.LastShared, Alert = PaperPlaneTools.Alert.LastShown;
             public readonly bool Banner = IronSource.BannerShown;
             public readonly int Boards = NPBinding.GameServices.ShownLeaderboards.Count, Pushes = NPBinding.NotificationService.ScheduledNotifications.Count;
@@ -300,7 +364,7 @@ namespace PiecePuzzle.Host
         {
             var before = _last ?? new Snapshot();
             var now = _last = new Snapshot();
-            if (now.Screen != before.Screen && now.Screen != null) o.AppendLine("* screen: " + now.Screen);
+            if (now.Screen != before.Screen && now.Screen != null && now.Screen != nameof(ScreenType.None)) o.AppendLine("* screen: " + now.Screen);
             foreach (var p in before.Popups.Except(now.Popups)) o.AppendLine("* popup closed: " + p);
             foreach (var p in now.Popups.Except(before.Popups)) o.AppendLine("* popup shown: " + p);
             foreach (var url in Application.OpenedUrls.Skip(before.Urls)) o.AppendLine("* opened " + url);
@@ -313,6 +377,8 @@ namespace PiecePuzzle.Host
             foreach (var b in NPBinding.GameServices.ShownLeaderboards.Skip(before.Boards)) o.AppendLine("* leaderboard shown: " + b);
             if (now.Pushes != before.Pushes) o.AppendLine("* local notifications scheduled: " + now.Pushes);
             foreach (var p in UnityEngine.Purchasing.FakeStore.PurchaseRequests.Skip(before.Purchases)) o.AppendLine("* store: buy " + p);
+            foreach (var w in AudioSource.PlayedLog.Skip(before.Sounds).Select(p => p.Split(' ', 2)))
+                o.AppendLine((w[0] == "oneshot" ? "* sound: " : w[0] == "play" || w[0] == "unpause" ? "* music: " : "* music off: ") + w[1]);
             foreach (var e in Debug.Exceptions.Skip(before.Errors)) o.AppendLine("* exception: " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n').FirstOrDefault()?.Trim());
             if (EngineHost.QuitRequested) o.AppendLine("* the game quit");
         }

@@ -1,5 +1,6 @@
 // The host that plays Unity's part: the small kit the scene builders use (objects, the plain serialized fields, clips).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -21,6 +22,15 @@ namespace PiecePuzzle.Host
             foreach (var t in components)
                 if (t != typeof(RectTransform) && go.GetComponent(t) == null) go.AddComponent(t);
             return go;
+        }
+
+        /// <summary>The control (a button) that calls a handler, where the scene puts it apart from the handler's object.</summary>
+        public static readonly Dictionary<(UnityEngine.Object, string), GameObject> Controls = new Dictionary<(UnityEngine.Object, string), GameObject>();
+
+        public static T Control<T>(T control, Component target, string handler) where T : Component
+        {
+            Controls[(target, handler)] = control.gameObject;
+            return control;
         }
 
         public static T Make<T>(string name, Transform parent, params Type[] more) where T : Component

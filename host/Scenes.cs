@@ -23,6 +23,7 @@ namespace PiecePuzzle.Host
     {
         public static void Register()
         {
+            Controls.Clear();
             EngineHost.RegisterScene("SplashScene", Splash);
             EngineHost.RegisterScene("MainScene", BuildMain);
             EngineHost.RegisterScene("StageBuild", StageBuild);
@@ -64,6 +65,7 @@ namespace PiecePuzzle.Host
             Set(stageScroll, "_lockTextColor", new Color(0.5f, 0.5f, 0.5f, 1f));
             Set(selectStage, "_stageScrollView", stageScroll);
             Set(selectStage, "_collectionButton", Make<CollectionButton>("CollectionButton", selectStage.transform));
+            Set(selectStage, "removeButton", Control(Make<Button>("removeButton", selectStage.transform), selectStage, nameof(SelectStageScreen.OnPressedRemoveAdsButton)).gameObject);
 
             var selectLevel = Make<SelectLevelScreen>("SelectLevelScreen", canvas);
             Set(selectLevel, "_levelButtonPrefab", Prefab(Make<LevelButton>("LevelButton", null)));
@@ -142,6 +144,7 @@ namespace PiecePuzzle.Host
 
             var coinReward = Make<CoinRewardAndTag>("CoinRewardAndTag", buttons.transform);
             Set(coinReward, "_coverImages", new[] { Make<Image>("Cover", coinReward.transform) });
+            Set(coinReward, "_rewardButton", Control(Make<Button>("RewardButton", coinReward.transform), coinReward, nameof(CoinRewardAndTag.OnPressedCoinButton)));
             Set(screen, "_gameBoardParent", boardCanvas);
             Set(screen, "_topStatusGruop", top);
             Set(screen, "_gameBoardGroup", group);
@@ -156,9 +159,9 @@ namespace PiecePuzzle.Host
             Set(controller, "_solvingArea", solving);
             Set(controller, "_tutoController", tutorial);
             Set(controller, "_levelText", Make<Text>("LevelText", top.transform));
-            Set(controller, "_hintButton", hint);
+            Set(controller, "_hintButton", Control(hint, screen, nameof(IngameScreen.OnPressedHintButton)));
             Set(controller, "_remainHintCountText", Make<Text>("RemainHintCount", hint.transform));
-            Set(controller, "_resetButton", Make<MP.Base.ButtonBase>("ResetButton", buttons.transform));
+            Set(controller, "_resetButton", Control(Make<MP.Base.ButtonBase>("ResetButton", buttons.transform), screen, nameof(IngameScreen.OnPressedResetButton)));
             Set(controller, "_backButton", Make<Button>("BackButton", buttons.transform));
             Set(Make<ShapeInputController>("ShapeInputController", managers), "_solvingArea", solving);
             return screen;
@@ -201,6 +204,7 @@ namespace PiecePuzzle.Host
             Set(shop, "_shopCellPrefab", Prefab(Make<ShopCell>("ShopCell", null)));
             var freeCoin = Make<ShopFreeCoinButton>("FreeCoinButton", shop.transform);
             Set(freeCoin, "_rectTrs", freeCoin.transform);
+            Set(freeCoin, "_button", Control(Make<Button>("Button", freeCoin.transform), freeCoin, nameof(ShopFreeCoinButton.OnPressedCoinButton)));
             Set(shop, "_shopFreeCoin", freeCoin);
             Set(shop, "_eachSizeY", 180f);
             Set(shop, "_spawnStartY", 250f);

@@ -67,7 +67,7 @@ namespace PiecePuzzle.Tests
             Run("wait 1");
             Assert.Equal("105", ShownCoins);
 
-            Run("press ResultScreen.OnPrssedNextButton", "wait 3", "press IngameScreen.OnPressedHintButton", "wait 1",
+            Run("press ResultScreen.OnPrssedNextButton", "wait 4", "press IngameScreen.OnPressedHintButton", "wait 1",
                 "press HintInfoPopup.OnPressedCloseButton", "wait 2");
             Assert.Equal(75, User.coin);
             Assert.Equal("75", ShownCoins);
