@@ -44,8 +44,8 @@ namespace PiecePuzzle.Host
             _finger = new Vector2(540, 960);
             Scenes.Register();
             // nothing in the game sets the sheet loaders' table actions: the host takes what they load and prints it
-            GSFU.StageInfoSheetUtil._loadAllStagesAction = rows => Received(rows);
-            GSFU.CollectionSheetUtil.loadAllCollectionsAction = rows => Received(rows);
+            GSFU.StageInfoSheetUtil._loadAllStagesAction = rows => Received((object)rows);
+            GSFU.CollectionSheetUtil.loadAllCollectionsAction = rows => Received((object)rows);
             configure?.Invoke();
             EngineHost.RunRuntimeInitializeMethods(GameAssembly, true);
             EngineHost.LoadScene("SplashScene");
@@ -327,6 +327,9 @@ namespace PiecePuzzle.Host
                     o.AppendLine($"shape {s.ShapeId}{(held.Any(c => c.ShapeId == s.ShapeId) ? " landed" : "")}{(s.IsFakeShape ? " fake" : "")}: {string.Join(" ", s.ShapeCellList.Select(c => Xy(c.transform.position)))}");
                 o.AppendLine($"board: {held.Length}/{cells.Length} filled; free {string.Join(" ", cells.Except(held).Select(c => Xy(c.transform.position)))}");
             }
+            // the stage editor's pieces (EditPiece mode)
+            foreach (var (p, n) in Object.FindObjectsOfType<ShapeForEditor>().Select((p, n) => (p, n)))
+                o.AppendLine($"piece {n}{(p.IsFakeShape ? " fake" : "")}: {p.GetComponentsInChildren<Grid.RightTriGridCellForEditor>().Count(c => c.MeshRenderer.enabled)} cells at {Xy(p.transform.position)}");
             foreach (var text in Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && Visible(t.transform)))
                 o.AppendLine(Path(text.transform) + ": " + text.text);
             foreach (var text in Object.FindObjectsOfType<TMPro.TextMeshPro>().Where(t => !string.IsNullOrEmpty(t.text)))

@@ -25,13 +25,11 @@ namespace PiecePuzzle.GSFU
 
         public static System.Action<CollectionDownData[]> loadAllCollectionsAction;
 
-        static CollectionSheetUtil()
-        {
-            CloudConnectorCore.processedResponseCallback.AddListener(LoadedAndParseData);
-        }
-
         public static void LoadAllCollections()
         {
+            // 응답은 요청한 유틸만 받는다
+            CloudConnectorCore.processedResponseCallback.RemoveAllListeners();
+            CloudConnectorCore.processedResponseCallback.AddListener(LoadedAndParseData);
             CloudConnectorCore.GetTable(_tableName, isDebug: false);
             isLoading = true;
         }

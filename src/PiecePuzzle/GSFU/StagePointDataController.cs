@@ -56,8 +56,10 @@ namespace PiecePuzzle.GSFU
         public static System.Action<StageGridData[]> _loadAllStagesAction;
         static System.Action<List<StageGridDataArray>, List<StageGridDataArray>> _loadAllTableAction;
 
-        static StageInfoSheetUtil()
+        // 응답은 요청한 유틸만 받는다
+        static void Listen()
         {
+            CloudConnectorCore.processedResponseCallback.RemoveAllListeners();
             CloudConnectorCore.processedResponseCallback.AddListener(LoadedAndParseData);
         }
 
@@ -113,6 +115,7 @@ namespace PiecePuzzle.GSFU
 
             string saveData = JsonUtility.ToJson(newStage);
 
+            Listen();
             isLoading = true;
             CloudConnectorCore.CreateObject(saveData, tableName: _tableName, isDebug: false); 
         }
@@ -127,6 +130,7 @@ namespace PiecePuzzle.GSFU
             // index 확인 후.
             string stageIdx = saveGrid.stageIdx.ToString();
 
+            Listen();
             CloudConnectorCore.UpdateObjects(tableName: _tableName, fieldName: "index", fieldValue: stageIdx, columnName: "stageName", fieldValueResult: saveGrid.stageName, isDebug: false);
             CloudConnectorCore.UpdateObjects(tableName: _tableName, fieldName: "index", fieldValue: stageIdx, columnName: "width", fieldValueResult: saveGrid.width.ToString(), isDebug: false);
             CloudConnectorCore.UpdateObjects(tableName: _tableName, fieldName: "index", fieldValue: stageIdx, columnName: "height", fieldValueResult: saveGrid.height.ToString(), isDebug: false);
@@ -142,6 +146,7 @@ namespace PiecePuzzle.GSFU
 
         public static void LoadStage(int searchIdx, Action<StageGridData> loadObjectAction)
         { 
+            Listen();
             CloudConnectorCore.GetObjectsByField(_tableName, "index", searchIdx.ToString(), isDebug: false); 
             _loadObjectAction = null;
             _loadObjectAction = loadObjectAction;
@@ -151,6 +156,7 @@ namespace PiecePuzzle.GSFU
 
         public static void LoadStage(string searchName, Action<StageGridData> loadObjectAction)
         {
+            Listen();
             CloudConnectorCore.GetObjectsByField(_tableName, "stageName", searchName, isDebug: false); 
             _loadObjectAction = null;
             _loadObjectAction = loadObjectAction;
@@ -164,6 +170,7 @@ namespace PiecePuzzle.GSFU
             _tableName = tableState + "_" + difficultyIdx;
             currTableState = tableState;
 
+            Listen();
             CloudConnectorCore.GetTable(_tableName, isDebug: false);
             isLoading = true;
         }
@@ -173,6 +180,7 @@ namespace PiecePuzzle.GSFU
             _tableName = tableState + "_" + stageIdx;
             currTableState = tableState;
 
+            Listen();
             CloudConnectorCore.GetTable(_tableName, isDebug: false);
             isLoading = true;
         }
@@ -182,6 +190,7 @@ namespace PiecePuzzle.GSFU
             _loadAllTableAction = null;
             _loadAllTableAction = loadAllTableAction;
 
+            Listen();
             CloudConnectorCore.GetAllTables(isDebug: false);
             isLoading = true;
         }

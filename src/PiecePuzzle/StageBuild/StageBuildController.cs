@@ -386,6 +386,18 @@ namespace PiecePuzzle.StageBuild
             _iTriGrid.fakeShapeInfoList.Add(fakeShapeInfo);
         }
 
+        // 피스 제너레이터에서 만든 모양을 가짜 쉐입으로 추가
+        public void AddFakeShapeFromPieceGenerator()
+        {
+            AddFakeShape(new FakeShapeInfo
+            {
+                points   = JsonUtility.ToJson(new GridPointWrapper { points = iTriGrid_Shape.points }),
+                gridType = iTriGrid_Shape.gridType.ToString(),
+                width    = iTriGrid_Shape.width,
+                height   = iTriGrid_Shape.height
+            });
+        }
+
         #endregion
 
         #region #4. GroupGrid

@@ -97,7 +97,7 @@ public class CallBackEventProcessed
 
     public void AddListener(Action<CloudConnectorCore.QueryType, List<string>, List<string>> call) => _listeners.Add(call);
 
-    public void RemoveListener(Action<CloudConnectorCore.QueryType, List<string>, List<string>> call) => _listeners.Remove(call);
+    public void RemoveAllListeners() => _listeners.Clear();
 
     public void Invoke(CloudConnectorCore.QueryType query, List<string> objTypeNames, List<string> jsonData)
     {
