@@ -46,6 +46,7 @@ namespace PiecePuzzle.UI.Popup
 
         public override IEnumerator HidePopup()
         {
+            IsShown = false;
             if (_clipNames.Contains(AnimationOut))
             {
                 _animator.enabled = true;
