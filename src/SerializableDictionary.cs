@@ -23,17 +23,7 @@ public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IS
     public void OnAfterDeserialize()
     {
         Clear();
-        if (keys == null || values == null)
-        {
-            return;
-        }
-
-        if (keys.Count != values.Count)
-        {
-            Debug.LogError($"SerializableDictionary: {keys.Count} keys but {values.Count} values");
-        }
-
-        for (int i = 0; i < keys.Count && i < values.Count; i++)
+        for (int i = 0; i < keys.Count; i++)
         {
             this[keys[i]] = values[i];
         }

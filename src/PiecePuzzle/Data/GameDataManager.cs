@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Newtonsoft.Json;
 using PiecePuzzle.Sdb;
 using UnityEngine;
@@ -23,11 +22,6 @@ namespace PiecePuzzle.Data
 
             userInfoCache = LoadOrDefault(SaveDataType.UserInfo, commonSetting.defualtUserInfo, commonSetting.isAllDataRemove);
             adInfoCache = LoadOrDefault(SaveDataType.AdInfo, commonSetting.defaultAdInfo, commonSetting.isAllDataRemove);
-
-            if (userInfoCache.collectionDic == null)
-            {
-                userInfoCache.collectionDic = new Dictionary<string, List<CollectionStageData>>();
-            }
         }
 
         public void SaveUserCache()
@@ -45,14 +39,7 @@ namespace PiecePuzzle.Data
             string json = PlayerPrefs.GetString(type.ToString(), string.Empty);
             if (!isRemove && !string.IsNullOrEmpty(json))
             {
-                try
-                {
-                    return JsonConvert.DeserializeObject<T>(json);
-                }
-                catch (JsonException e)
-                {
-                    Debug.LogError($"Save data {type} is broken: {e.Message}");
-                }
+                return JsonConvert.DeserializeObject<T>(json);
             }
 
             // 기본값은 에셋이므로 복사해서 씀
