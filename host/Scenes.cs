@@ -160,7 +160,7 @@ namespace PiecePuzzle.Host
             Set(controller, "_remainHintCountText", Make<Text>("RemainHintCount", hint.transform));
             Set(controller, "_resetButton", Make<MP.Base.ButtonBase>("ResetButton", buttons.transform));
             Set(controller, "_backButton", Make<Button>("BackButton", buttons.transform));
-            Set(Make<ShapeInputController>("ShapeInputController", managers), "_solvingArea", solving);
+            Set(controller, "_shapeInputController", Set(Make<ShapeInputController>("ShapeInputController", managers), "_solvingArea", solving));
             return screen;
         }
 

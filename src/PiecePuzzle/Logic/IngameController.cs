@@ -52,6 +52,11 @@ namespace PiecePuzzle.Logic
         /// </summary>
         [SerializeField] private TutorialController _tutoController = null;
 
+        /// <summary>
+        /// 셰이프 입력 컨트롤러
+        /// </summary>
+        [SerializeField] private ShapeInputController _shapeInputController = null;
+
         //------------------------------------
         // Debug 변수들
         //------------------------------------
@@ -172,7 +177,7 @@ namespace PiecePuzzle.Logic
             _gameBoard.PreInit();
             _solvingArea.PreInit();
             _tutoController.PreInit();
-            FindObjectOfType<ShapeInputController>().PreInit();
+            _shapeInputController.PreInit();
 
             InitStateMachine();
         }

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using RenneVio.Patterns;
 using RenneVio.Sdb;
+using MP.BoomThrow.Native;
 
 namespace PiecePuzzle.UI.Popup
 {
@@ -75,7 +76,7 @@ namespace PiecePuzzle.UI.Popup
 		{
 			CancelInvoke(nameof(AutoDestroy));
 			yield return base.HidePopup();
-			Singleton<MP.BoomThrow.Native.NotificationManager>.Instance.ShowRateApp();
+			Singleton<NotificationManager>.Instance.ShowRateApp();
 		}
 	}
 }
