@@ -66,7 +66,7 @@ namespace UnityEngine
         internal Component AddComponentRaw(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (var t in new[] { req.m_Type0, req.m_Type1 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
             var c = (Component)SerializationRules.CreateInstance(type);
             c._gameObject = this;

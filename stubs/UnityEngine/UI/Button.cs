@@ -1,11 +1,8 @@
-// Stand-in for Unity UI's Button: interactable state and the onClick listeners the host invokes.
-using UnityEngine.Events;
-
+// Stand-in for Unity UI's Button: interactable state.
 namespace UnityEngine.UI
 {
     public class Button : MonoBehaviour
     {
         public bool interactable = true;
-        public UnityEvent onClick = new UnityEvent();
     }
 }
