@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK's Facebook.Unity.FB: Init and ActivateApp are recorded.
+// Stand-in for the Facebook SDK's Facebook.Unity.FB: Init is recorded.
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
@@ -8,12 +8,10 @@ namespace Facebook.Unity
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
-        public static int ActivateAppCount { get; private set; }
 
         internal static void Reset()
         {
             IsInitialized = false;
-            ActivateAppCount = 0;
         }
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
@@ -22,6 +20,6 @@ namespace Facebook.Unity
             onInitComplete?.Invoke();
         }
 
-        public static void ActivateApp() => ActivateAppCount++;
+        public static void ActivateApp() { }
     }
 }

@@ -7,43 +7,35 @@ public class IronSource
     public static IronSource Agent { get; } = new IronSource();
 
     // what was asked (read by the host and tests)
-    public static string AppKey { get; private set; }
     public static readonly List<string> AdUnits = new List<string>();
-    public static bool IntegrationValidated { get; private set; }
-    public static bool AdaptersDebug { get; private set; }
-    public static bool TracksNetworkState { get; private set; }
     public static bool BannerLoaded { get; private set; }
     public static bool BannerShown { get; private set; }
     public static bool InterstitialLoaded { get; private set; }
     public static readonly List<string> InterstitialsShown = new List<string>();
     public static readonly List<string> RewardedVideosShown = new List<string>();
-    public static bool IsPaused { get; private set; }
 
     internal static void Reset()
     {
-        AppKey = null;
         AdUnits.Clear();
-        IntegrationValidated = AdaptersDebug = TracksNetworkState = false;
-        BannerLoaded = BannerShown = InterstitialLoaded = IsPaused = false;
+        BannerLoaded = BannerShown = InterstitialLoaded = false;
         InterstitialsShown.Clear();
         RewardedVideosShown.Clear();
     }
 
     public void init(string appKey, params string[] adUnits)
     {
-        AppKey = appKey;
         AdUnits.AddRange(adUnits);
         if (isRewardedVideoAvailable())
             PluginStandIns.NextFrame(() => IronSourceEvents.RaiseRewardedVideoAvailabilityChanged(true));
     }
 
-    public void validateIntegration() => IntegrationValidated = true;
+    public void validateIntegration() { }
 
-    public void setAdaptersDebug(bool enabled) => AdaptersDebug = enabled;
+    public void setAdaptersDebug(bool enabled) { }
 
-    public void shouldTrackNetworkState(bool track) => TracksNetworkState = track;
+    public void shouldTrackNetworkState(bool track) { }
 
-    public void onApplicationPause(bool isPaused) => IsPaused = isPaused;
+    public void onApplicationPause(bool isPaused) { }
 
     // a loaded banner shows itself, as the SDK does
     public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position)

@@ -1,4 +1,4 @@
-// Stand-in for the NativeShare plug-in: Share() keeps the share (files, subject, text) as NativeShare.LastShared.
+// Stand-in for the NativeShare plug-in: Share() keeps the share (files, text) as NativeShare.LastShared.
 using System.Collections.Generic;
 
 public class NativeShare
@@ -6,7 +6,6 @@ public class NativeShare
     public static NativeShare LastShared { get; private set; }
 
     public readonly List<string> Files = new List<string>();
-    public string Subject { get; private set; }
     public string Text { get; private set; }
 
     internal static void Reset() => LastShared = null;
@@ -19,7 +18,6 @@ public class NativeShare
 
     public NativeShare SetSubject(string subject)
     {
-        Subject = subject;
         return this;
     }
 

@@ -45,7 +45,6 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; internal set; }
         public ProductType type { get; internal set; }
-        public decimal localizedPrice { get; internal set; }
         public string localizedPriceString { get; internal set; }
         public bool hasReceipt { get; internal set; }
     }
@@ -79,7 +78,6 @@ namespace UnityEngine.Purchasing
             {
                 id = i.id,
                 type = i.type,
-                localizedPrice = i.price,
                 localizedPriceString = "$" + i.price.ToString("0.00", CultureInfo.InvariantCulture),
                 hasReceipt = i.type == ProductType.NonConsumable && FakeStore.PaidPurchases.Contains(i.id),
             }).ToArray();

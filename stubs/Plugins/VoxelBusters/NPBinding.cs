@@ -1,4 +1,4 @@
-// Stand-in for Cross Platform Native Plugins (VoxelBusters) NPBinding: local notifications, badge and game services (sign-in, scores, leaderboard UI) kept in memory.
+// Stand-in for Cross Platform Native Plugins (VoxelBusters) NPBinding: local notifications and game services (sign-in, scores, leaderboard UI) kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,13 +78,11 @@ namespace VoxelBusters.NativePlugins
     public class NotificationService
     {
         // what was asked (read by the host and tests)
-        public NotificationType RegisteredTypes { get; private set; }
-        public bool IsRegisteredForRemoteNotifications { get; private set; }
         public readonly List<CrossPlatformNotification> ScheduledNotifications = new List<CrossPlatformNotification>();
 
-        public void RegisterNotificationTypes(NotificationType types) => RegisteredTypes = types;
+        public void RegisterNotificationTypes(NotificationType types) { }
 
-        public void RegisterForRemoteNotifications() => IsRegisteredForRemoteNotifications = true;
+        public void RegisterForRemoteNotifications() { }
 
         public void ScheduleLocalNotification(CrossPlatformNotification notification) => ScheduledNotifications.Add(notification);
 
@@ -96,9 +94,7 @@ namespace VoxelBusters.NativePlugins
 
     public class NPUtility
     {
-        public int BadgeNumber { get; private set; }
-
-        public void SetApplicationIconBadgeNumber(int badgeNumber) => BadgeNumber = badgeNumber;
+        public void SetApplicationIconBadgeNumber(int badgeNumber) { }
     }
 
     [Flags]
