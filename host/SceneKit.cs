@@ -96,22 +96,5 @@ namespace PiecePuzzle.Host
         }
 
         public static (string, float, string[]) Clip(string name, float length, params string[] events) => (name, length, events);
-
-        /// <summary>Serialized fields of the scene's game components that are still null (a check while building scenes).</summary>
-        public static string[] NullFields()
-        {
-            return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.GetType().Assembly == typeof(MainScene).Assembly)
-                .SelectMany(m => AllFields(m.GetType())
-                    .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(HideInInspector))
-                        && (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsArray) && f.GetValue(m) is var v && (v == null || v is UnityEngine.Object o && !o))
-                    .Select(f => f.DeclaringType.Name + "." + f.Name))
-                .Distinct().ToArray();
-        }
-
-        static System.Collections.Generic.IEnumerable<FieldInfo> AllFields(Type t)
-        {
-            for (; t != null && t.Assembly == typeof(MainScene).Assembly; t = t.BaseType)
-                foreach (var f in t.GetFields(Fields)) yield return f;
-        }
     }
 }
