@@ -8,6 +8,7 @@ using PiecePuzzle.Data;
 using PiecePuzzle.Grid;
 using PiecePuzzle.Host;
 using PiecePuzzle.Logic;
+using PiecePuzzle.Sdb;
 using PiecePuzzle.Structs;
 using PiecePuzzle.UI;
 using PiecePuzzle.UI.Popup;
@@ -45,6 +46,15 @@ namespace PiecePuzzle.Tests
             Game.Wait(3);
         }
 
+        protected static CommonSetting Setting => Resources.Load<CommonSetting>("Sdb/CommonSetting");
+
+        /// <summary>Starts a player whose progress is at (stage, level), the shipped settings changed first where given.</summary>
+        protected void StartAt(int stage, int level, Action<CommonSetting> change = null) => Start(() =>
+        {
+            Setting.defualtUserInfo.lastStageLevel = new StageLevel(stage, level);
+            change?.Invoke(Setting);
+        });
+
         /// <summary>Runs host commands and returns what they printed.</summary>
         protected static string Run(params string[] commands) => string.Concat(commands.Select(Game.Run));
 
@@ -55,11 +65,20 @@ namespace PiecePuzzle.Tests
         /// <summary>The save data as written to disk (what the next start reads).</summary>
         protected string SavedUser => File.ReadAllText(Path.Combine(DataFolder, "PlayerPrefs.json"));
 
-        /// <summary>From the stage screen, opens level (stage, level) as the user does: stage cell, Play, level button.</summary>
+        /// <summary>From the stage screen, opens level (stage, level) as the user does: arrows to the stage, Play, level button.</summary>
         protected static void OpenLevel(int stage, int level)
         {
-            for (int i = 0; i < stage; i++) Run("press StageScrollView.OnPressedArrowButton true", "wait 1");
+            for (int i = Object.FindObjectOfType<StageScrollView>().CurrStageIdx; i != stage; i += Math.Sign(stage - i))
+                Run("press StageScrollView.OnPressedArrowButton " + (stage > i ? "true" : "false"), "wait 1");
             Run("press SelectStageScreen.OnPressedPlayButton", "wait 1", $"press Level{level + 1}.OnPressedLevelButton", "wait 3");
+        }
+
+        /// <summary>The host's name for the cell of the stage in view, the one a finger can reach (cells sit left to right by stage).</summary>
+        protected static string StageCellInView()
+        {
+            var cells = Object.FindObjectsOfType<StageCell>().Where(c => c.GetComponent<CanvasGroup>().alpha > 0.01f).ToList();
+            var inView = Math.Min(1, Object.FindObjectOfType<StageScrollView>().CurrStageIdx);
+            return "StageCell#" + cells.IndexOf(cells.OrderBy(c => c.transform.position.x).ElementAt(inView));
         }
 
         protected static List<Shape> Shapes => ((List<Shape>)typeof(SolvingArea).GetField("_currShapeList", Private)

@@ -1,7 +1,7 @@
 // One test a job of shared/JOBS.md, started as the user starts the game.
-using System.IO;
 using System.Linq;
 using PiecePuzzle.Structs;
+using VoxelBusters.NativePlugins;
 using Xunit;
 
 namespace PiecePuzzle.Tests
@@ -11,21 +11,25 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void Start_ShowsTheStageScreenOnTheCurrentStage()
         {
-            Start();
+            StartAt(1, 0);
             Assert.Equal(ScreenType.SelectStage, Screen);
-            Assert.Contains("Stage 1", Run("show"));
+            Assert.Contains("stageNameText: Stage 2", Run("show"));
         }
 
         [Fact]
-        public void PlayLevel_FillsTheBoardAndSavesProgress()
+        public void PlayLevel_FakeShapeStaysOffTheFullBoard_CoinsScoreAndNextLevelSaved()
         {
-            Start();
-            OpenLevel(0, 0);
+            StartAt(1, 1, s => s.defualtUserInfo.isPlayedTutorial = true);
+            OpenLevel(1, 1);
             Assert.Equal(ScreenType.Ingame, Screen);
+            var fake = Shapes.Single(s => s.IsFakeShape);
+            Assert.Matches($"shape {fake.ShapeId} fake: ", Run("show"));
             SolveLevel();
             Assert.Equal(ScreenType.Result, Screen);
-            Assert.Equal(new StageLevel(0, 1), User.lastStageLevel);
-            Assert.Contains("\"lastStageLevel\":{\"stageIdx\":0,\"levelIdx\":1}", SavedUser.Replace("\\", ""));
+            Assert.All(fake.ShapeCellList, c => Assert.False(c.IsLanded));
+            Assert.Equal(100 + Setting.levelClearGetCoin, User.coin);
+            Assert.Equal(new long[] { 1 }, NPBinding.GameServices.ReportedScores["clear_stage"]);
+            Assert.Contains("\"lastStageLevel\":{\"stageIdx\":1,\"levelIdx\":2}", SavedUser.Replace("\\", ""));
         }
     }
 }

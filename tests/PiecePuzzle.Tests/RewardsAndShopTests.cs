@@ -20,8 +20,6 @@ namespace PiecePuzzle.Tests
     {
         const string RemoveAd = "com.mp.thepiece.remove_ad";
 
-        void StartWith(Action<CommonSetting> change) => Start(() => change(Resources.Load<CommonSetting>("Sdb/CommonSetting")));
-
         static string[] ShownBanners => Object.FindObjectsOfType<ResultBannerBase>()
             .Where(b => b.GetComponent<CanvasGroup>().alpha > 0.5f).Select(b => b.GetType().Name).ToArray();
 
@@ -30,7 +28,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void SpecialLevel_ClearAddsTheCollectionCompletesTheCategoryAndEndsTheStage()
         {
-            StartWith(s => s.defualtUserInfo.lastStageLevel = new StageLevel(0, 2));
+            StartAt(0, 2);
             Run("press SelectStageScreen.OnPressedPlayButton", "wait 1", "press Level3.OnPressedLevelButton", "wait 0.5");
             Assert.Equal(ScreenType.SpecialNoti, Screen);
             Run("wait 3");
@@ -55,7 +53,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void ResultScreen_ShowsCoinsAndOneBannerInTurnThenAnInterstitialByTheInterval()
         {
-            StartWith(s => { s.interStartLevel = new StageLevel(0, 0); s.interIntervalStages[0].interval = 2; });
+            StartAt(0, 0, s => { s.interStartLevel = new StageLevel(0, 0); s.interIntervalStages[0].interval = 2; });
             OpenLevel(0, 0);
             SolveLevel();
             Assert.Equal(ScreenType.Result, Screen);
@@ -74,7 +72,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void CollectionPopup_ShowsOwnedFramesUnlockedADetailGridAndShares()
         {
-            StartWith(s =>
+            StartAt(0, 0, s =>
             {
                 s.defualtUserInfo.collectionDic = new Dictionary<string, List<CollectionStageData>>
                     { ["Animals"] = new List<CollectionStageData> { new CollectionStageData { name = "Rabbit", sl = new StageLevel(0, 2) } } };
@@ -102,7 +100,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void Shop_ShowsPricesSellsThroughTheStoreGivesFreeCoinsAndRestores()
         {
-            StartWith(s => { s.defualtUserInfo.coin = 0; s.defualtUserInfo.lastStageLevel = new StageLevel(0, 1); FakeStore.PaidPurchases.Add(RemoveAd); });
+            StartAt(0, 1, s => { s.defualtUserInfo.coin = 0; FakeStore.PaidPurchases.Add(RemoveAd); });
             OpenLevel(0, 1);
             var shown = Run("press IngameScreen.OnPressedHintButton", "wait 1", "show");
             Assert.Equal(new[] { PopupType.ShopLackPopup }, Popups);
@@ -142,7 +140,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void RemoveAds_PaidPurchaseHidesTheButtonAndStopsAds()
         {
-            StartWith(s => { s.interStartLevel = new StageLevel(0, 0); s.interIntervalStages[0].interval = 1; });
+            StartAt(0, 0, s => { s.interStartLevel = new StageLevel(0, 0); s.interIntervalStages[0].interval = 1; });
             Run("press SelectStageScreen.OnPressedRemoveAdsButton");
             Assert.True(IsActive<SelectStageScreen>("removeButton"));
             FakeStore.PayForTests = true;
@@ -171,7 +169,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void Ads_BannerOnlyInPlayAndResultRewardVideoGivesCoins()
         {
-            StartWith(s => s.defualtUserInfo.lastStageLevel = new StageLevel(0, 1));
+            StartAt(0, 1);
             Assert.False(IronSource.BannerShown);
             OpenLevel(0, 1);
             Assert.True(IronSource.BannerShown);

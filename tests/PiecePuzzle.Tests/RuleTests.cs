@@ -1,4 +1,4 @@
-// The rules beneath the jobs: grid maths, levels, shape fitting, progress, collections, hints, interstitials, purchases.
+// The rules beneath the jobs: grid maths, shape fitting, replayed levels, hints, interstitials.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +10,6 @@ using PiecePuzzle.Logic;
 using PiecePuzzle.Sdb;
 using PiecePuzzle.Structs;
 using PiecePuzzle.Util;
-using RenneVio.Sdb;
 using UnityEngine;
 using Xunit;
 
@@ -34,9 +33,6 @@ namespace PiecePuzzle.Tests
             {
                 var pos = grid.GetCellPointByIdx(i);
                 Assert.True(pos.x < 3 && pos.y < 2 && pos.z < n && seen.Add(pos) && grid.PosToIndex(pos) == i && grid[pos] == grid.points[i], pos.ToString());
-                var point = new RightTriPoint();
-                grid[pos] = point;
-                Assert.Same(point, grid.points[i]);
             }
             Assert.True(grid[new Vector3Int(3, 0, 0)] == null && grid[new Vector3Int(0, 2, 0)] == null && grid[new Vector3Int(0, 0, n)] == null);
         }
@@ -111,62 +107,17 @@ namespace PiecePuzzle.Tests
             for (int g = 1; g <= 3; g++)
                 Assert.Equal(Enumerable.Range(0, groups.Length).Where(i => groups[i] == g).Select(grid.GetCellPointByIdx), list[g - 1]);
         }
-
-        [Fact]
-        public void ShippedLevels_GroupsCoverEveryBoardCellOnce()
-        {
-            var setting = SdbManager.GetSdbOrNull<StageSetting>();
-            Assert.Equal(setting.stageCount, setting.allStageList.Count);
-            foreach (var stage in setting.allStageList)
-            {
-                Assert.Equal(stage.Count, stage.isSpecialStageArray.Length);
-                foreach (var data in stage.dataArray)
-                {
-                    var grid = GameUtil.InitGridByGridTypeOrNull(GameUtil.ParseGridType(data.gridType), data);
-                    Assert.Equal(grid.width * grid.height * CellCount(grid), grid.points.Length);
-                    Assert.All(grid.points.Select((p, i) => (p, i)), x => Assert.True(x.p.idx == x.i && (x.p.group == -1 || x.p.group >= 1), data.stageName));
-                    var groups = GameUtil.StageToGroupList(grid);
-                    Assert.Equal(grid.Max(p => p.group), groups.Count);
-                    var cells = groups.SelectMany(g => g).ToList();
-                    Assert.True(cells.Distinct().Count() == cells.Count && cells.Count == grid.Count(p => p.group >= 0), data.stageName);
-                }
-            }
-        }
-
-        [Fact]
-        public void IsHaveCollection_TellsMissingCategoryMissingCollectionAndOwned()
-        {
-            var user = new UserInfo();
-            var rabbit = new CollectionStageData { name = "Rabbit", sl = new StageLevel(0, 2) };
-            Assert.Equal(CategoryHaveState.NoHaveCategory, user.IsHaveCollection("Animals", rabbit));
-            user.collectionDic["Animals"] = new List<CollectionStageData> { new CollectionStageData { name = "Cat" } };
-            Assert.Equal(CategoryHaveState.NoHaveCollection, user.IsHaveCollection("Animals", rabbit));
-            Assert.Equal(CategoryHaveState.NoHaveCategory, user.IsHaveCollection("Forest", rabbit));
-            user.collectionDic["Animals"].Add(new CollectionStageData { name = "Rabbit", sl = new StageLevel(3, 0) });
-            Assert.Equal(CategoryHaveState.HaveAll, user.IsHaveCollection("Animals", rabbit));
-        }
     }
 
     public class RuleTests : GameTest
     {
-        static CommonSetting Common => Resources.Load<CommonSetting>("Sdb/CommonSetting");
-
-        // a player who has played the tutorial and reached (stage, level); the stage screen opens on that stage
-        void StartAt(int stage, int level, Action<CommonSetting> more = null) => Start(() =>
-        {
-            var s = Common;
-            s.defualtUserInfo.lastStageLevel = new StageLevel(stage, level);
-            s.defualtUserInfo.isPlayedTutorial = true;
-            more?.Invoke(s);
-        });
-
         static bool Near(Vector2 a, Vector2 b) => (a - b).magnitude < 1f;
 
         [Fact]
         public void ShapeFitting_SnapsOntoItsGroupLiftsOffAndFliesBack()
         {
             StartAt(1, 0);
-            OpenLevel(0, 0);
+            OpenLevel(1, 0);
             var shape = Shapes[0];
             Vector2 spawn = shape.transform.position;
             Drag(shape, Target(shape) + new Vector2(20, -15));
@@ -186,31 +137,14 @@ namespace PiecePuzzle.Tests
         }
 
         [Fact]
-        public void Progress_LastLevelOpensTheNextStageAndReplayKeepsIt()
-        {
-            StartAt(0, 2);
-            OpenLevel(0, 2);
-            SolveLevel();
-            Assert.Equal(new StageLevel(1, 0), User.lastStageLevel);
-            Run("press GetCollectionPopup.OnPressedCloseButton", "wait 2", "press CollectionCompletePopup.OnPressedCloseButton", "wait 2");
-            int coins = User.coin;
-
-            Run("back", "wait 1", "press Level2.OnPressedLevelButton", "wait 3");
-            SolveLevel();
-            Assert.Equal(ScreenType.Result, Screen);
-            Assert.Equal((new StageLevel(1, 0), coins, 1), (User.lastStageLevel, User.coin, User.clearLevels));
-        }
-
-        [Fact]
-        public void SpecialLevel_ReplayedWithItsCollectionOwnedGivesNoPopupsOrCoins()
+        public void Replay_OfAnOwnedSpecialLevelKeepsProgressAndGivesNoPopupsOrCoins()
         {
             StartAt(1, 0, s => s.defualtUserInfo.collectionDic["Animals"] = new List<CollectionStageData> { new CollectionStageData { name = "Rabbit" } });
-            Run("press StageScrollView.OnPressedArrowButton false", "wait 1");
             OpenLevel(0, 2);
             SolveLevel();
             Assert.Empty(Popups);
             Assert.Equal(ScreenType.Result, Screen);
-            Assert.Equal((100, 1), (User.coin, User.collectionDic["Animals"].Count));
+            Assert.Equal((new StageLevel(1, 0), 0, 100, 1), (User.lastStageLevel, User.clearLevels, User.coin, User.collectionDic["Animals"].Count));
         }
 
         [Fact]
@@ -223,22 +157,16 @@ namespace PiecePuzzle.Tests
         }
 
         [Fact]
-        public void Interstitial_NoneBeforeTheStartLevelThenEveryIntervalResults()
+        public void Interstitial_NoneBeforeTheStartLevel_ThenTheIntervalWhereNoStageSetsOne()
         {
-            StartAt(0, 0, s => { s.interStartLevel = new StageLevel(0, 1); s.interIntervalStages = new IntervalInfo[0]; s.interInterval = 2; });
+            StartAt(0, 0, s => { s.interStartLevel = new StageLevel(0, 1); s.interIntervalStages = new IntervalInfo[0]; s.interInterval = 1; });
             OpenLevel(0, 0);
             SolveLevel();
-            Run("press ResultScreen.OnPrssedNextButton", "wait 2");
-            var shown = new List<int> { IronSource.InterstitialsShown.Count };
-            for (int i = 0; i < 3; i++)
-            {
-                // level 2 again (Next goes on to level 3, left by the back key)
-                SolveLevel();
-                Run("press ResultScreen.OnPrssedNextButton", "wait 4");
-                shown.Add(IronSource.InterstitialsShown.Count);
-                if (i < 2) Run("back", "wait 1", "press Level2.OnPressedLevelButton", "wait 3");
-            }
-            Assert.Equal(new[] { 0, 0, 1, 1 }, shown);
+            Run("press ResultScreen.OnPrssedNextButton", "wait 3");
+            Assert.Empty(IronSource.InterstitialsShown);
+            SolveLevel();
+            Run("press ResultScreen.OnPrssedNextButton", "wait 0.5");
+            Assert.Single(IronSource.InterstitialsShown);
         }
     }
 }

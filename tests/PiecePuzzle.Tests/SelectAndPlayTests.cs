@@ -1,11 +1,8 @@
 // Jobs 2-4 and 6-9 of shared/JOBS.md: browse and choose stages and levels, the tutorial, hints, reset and the back key.
-using System;
 using System.Linq;
 using PiecePuzzle.Host;
 using PiecePuzzle.Logic;
-using PiecePuzzle.Sdb;
 using PiecePuzzle.Structs;
-using PiecePuzzle.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -18,7 +15,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void BrowseStages_ArrowsAndDragSnapBetweenStages()
         {
-            Start(At(0, 1));
+            StartAt(0, 1);
             Assert.Equal(new[] { "Stage 1", "1/3", "Play" }, StageTexts());
             Assert.False(Arrow("PrevArrow"));
             Assert.True(Arrow("NextArrow"));
@@ -42,15 +39,15 @@ namespace PiecePuzzle.Tests
             Start();
             Run("press StageScrollView.OnPressedArrowButton true", "wait 1");
             Run("press SelectStageScreen.OnPressedPlayButton", "wait 1");
-            Assert.Contains("not interactable", Run($"press StageCell#{StageCellInView()}.OnPressedStageCell", "wait 1"));
+            Assert.Contains("not interactable", Run($"press {StageCellInView()}.OnPressedStageCell", "wait 1"));
             Assert.Equal(ScreenType.SelectStage, Screen);
 
             Run("press StageScrollView.OnPressedArrowButton false", "wait 1", "press SelectStageScreen.OnPressedPlayButton", "wait 1");
             Assert.Equal(ScreenType.SelectLevel, Screen);
             Assert.Contains("stageTitleText: Stage 1", Run("show"));
 
-            Start(At(1, 0));
-            Run($"press StageCell#{StageCellInView()}.OnPressedStageCell", "wait 1");
+            StartAt(1, 0);
+            Run($"press {StageCellInView()}.OnPressedStageCell", "wait 1");
             Assert.Equal(ScreenType.SelectLevel, Screen);
             Assert.Contains("stageTitleText: Stage 2", Run("show"));
         }
@@ -58,7 +55,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void ChooseLevel_OpenLevelsPlay_LockedRefused_SpecialNotified()
         {
-            Start(At(0, 1));
+            StartAt(0, 1);
             Run("press SelectStageScreen.OnPressedPlayButton", "wait 1");
             Assert.Equal(new[] { "cleared", "current", "locked" }, new[] { 1, 2, 3 }.Select(LevelState));
             Run("press Level3.OnPressedLevelButton", "wait 1");
@@ -69,7 +66,7 @@ namespace PiecePuzzle.Tests
             Assert.Equal(ScreenType.Ingame, Screen);
             Assert.Contains("LevelText: Level 1", Run("show"));
 
-            Start(At(0, 2));
+            StartAt(0, 2);
             Run("press SelectStageScreen.OnPressedPlayButton", "wait 1", "press Level3.OnPressedLevelButton", "wait 0.5");
             Assert.Equal(ScreenType.SpecialNoti, Screen);
         }
@@ -99,7 +96,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void Hint_CostsCoinsAndShowsTheNextGroup_ComesBackOnReplay()
         {
-            Start(At(0, 1));
+            StartAt(0, 1);
             OpenLevel(0, 1);
             var shapes = Shapes;
             Assert.Contains("RemainHintCount: 3", Run("show"));
@@ -124,21 +121,9 @@ namespace PiecePuzzle.Tests
         }
 
         [Fact]
-        public void Hint_WithTooFewCoinsOpensTheLackOfCoinsShop()
-        {
-            Start(At(0, 1, 20));
-            OpenLevel(0, 1);
-            Run("press IngameScreen.OnPressedHintButton", "wait 1");
-            Assert.Equal(new[] { PopupType.ShopLackPopup }, Popups);
-            Assert.Contains("Not Enough Coins", Run("show"));
-            Assert.Equal(20, User.coin);
-            Assert.False(Hinted(Shapes[0]));
-        }
-
-        [Fact]
         public void Reset_ReturnsEveryShapeAndEmptiesTheBoard()
         {
-            Start(At(0, 1));
+            StartAt(0, 1);
             OpenLevel(0, 1);
             var spawns = Shapes.Select(s => (Vector2)s.ShapeCellList[0].transform.position).ToList();
             Drag(Shapes[0], Target(Shapes[0]));
@@ -155,7 +140,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void BackKey_ClosesThePopupElseLeavesTheScreen_QuitsOnTheStageScreen()
         {
-            Start(At(0, 2));
+            StartAt(0, 2);
             Run("press SelectStageScreen.OnPressedPlayButton", "wait 1", "press Level3.OnPressedLevelButton", "wait 0.5", "back", "wait 1");
             Assert.Equal(ScreenType.SelectLevel, Screen);
             Run("press Level2.OnPressedLevelButton", "wait 3", "back", "wait 1");
@@ -169,14 +154,6 @@ namespace PiecePuzzle.Tests
             Assert.True(EngineHost.QuitRequested);
         }
 
-        // a first start with the player at (stage, level) and the given coins
-        static Action At(int stage, int level, int coin = 100) => () =>
-        {
-            var user = Resources.Load<CommonSetting>("Sdb/CommonSetting").defualtUserInfo;
-            user.lastStageLevel = new StageLevel(stage, level);
-            user.coin = coin;
-        };
-
         // the stage screen's title, progress and Play button texts
         static string[] StageTexts()
         {
@@ -186,14 +163,6 @@ namespace PiecePuzzle.Tests
         }
 
         static bool Arrow(string name) => GameObject.Find(name).GetComponent<Image>().enabled;
-
-        // the host's index (among the visible stage cells) of the cell of the stage in view, the one a finger can reach
-        static int StageCellInView()
-        {
-            var cells = Object.FindObjectsOfType<StageCell>().Where(c => c.GetComponent<CanvasGroup>().alpha > 0.01f).ToList();
-            var inView = Math.Min(1, Object.FindObjectOfType<StageScrollView>().CurrStageIdx);
-            return cells.IndexOf(cells.OrderBy(c => c.transform.position.x).ElementAt(inView));
-        }
 
         static string LevelState(int n)
         {

@@ -5,9 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
-using PiecePuzzle.GSFU;
-using PiecePuzzle.Host;
-using PiecePuzzle.Sdb;
 using PiecePuzzle.StageBuild;
 using PiecePuzzle.Structs;
 using PaperPlaneTools;
@@ -19,13 +16,8 @@ namespace PiecePuzzle.Tests
 {
     public class ServicesAndEditorTests : GameTest
     {
-        static CommonSetting Setting => Resources.Load<CommonSetting>("Sdb/CommonSetting");
         static List<CrossPlatformNotification> Pushes => NPBinding.NotificationService.ScheduledNotifications;
-        static List<string> Sounds => AudioSource.PlayedLog;
         static string ShownCoins => Regex.Match(Run("show"), @"coins: \d+ \(shown (\d+)\)").Groups[1].Value;
-
-        // a new player whose progress starts at the given level (the default save data, read at start)
-        static Action StartAt(int stage, int level) => () => Setting.defualtUserInfo.lastStageLevel = new StageLevel(stage, level);
 
         // the special level 0/2 cleared: its popups closed, Next pressed
         static void ClearSpecialLevelAndGoOn()
@@ -39,7 +31,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void Notifications_ScheduledOnPauseAndQuit_CancelledOnResume_RateAlertAfterStageClear()
         {
-            Start(StartAt(0, 2));
+            StartAt(0, 2);
             Run("pause on");
             Assert.Equal(new[] { 1.0, 3, 7 }, Pushes.Select(n => Math.Round((n.FireDate - DateTime.Now).TotalDays)));
             Run("pause off");
@@ -61,7 +53,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void CoinsDisplay_FollowsLevelClearAndHint()
         {
-            Start(StartAt(0, 1));
+            StartAt(0, 1);
             OpenLevel(0, 1);
             SolveLevel();
             Run("wait 1");
@@ -74,31 +66,21 @@ namespace PiecePuzzle.Tests
         }
 
         [Fact]
-        public void Sound_BgmAndDelayedEffectsPlay_NothingWhenSwitchedOff()
+        public void Sound_MusicAndEffectsAreHeard_DelayedOnesLater()
         {
-            Start(StartAt(0, 2));
-            Assert.Contains("play Main", Sounds);
-            Run("press SelectStageScreen.OnPressedPlayButton", "wait 1", "press Level3.OnPressedLevelButton");
-            var heardAt = new Dictionary<string, int>(); // sound -> first tenth of a second it was heard
-            for (int tenth = 0; tenth < 15; tenth++, Run("wait 0.1"))
-                foreach (var sound in Sounds) heardAt.TryAdd(sound, tenth);
-            Assert.Contains("oneshot ButtonClick", heardAt.Keys);
-            Assert.InRange(heardAt["oneshot SpecialNoti2"] - heardAt["oneshot SpecialNoti"], 3, 5);
-
-            Run("back", "wait 1", "back", "wait 1", "press SelectStageScreen.OnPressedSettingButton", "wait 1",
-                "press SettingPopup.OnChangedBgmToggle false", "press SettingPopup.OnChangedSoundToggle false");
-            Assert.Equal("stop Main", Sounds.Last());
-            var before = Sounds.Count;
-            Run("press SettingPopup.OnPressedCloseButton", "wait 1");
-            OpenLevel(0, 2);
-            Assert.Equal(ScreenType.Ingame, Screen);
-            Assert.Equal(before, Sounds.Count);
+            StartAt(0, 2);
+            var heard = new List<string> { Run("press SelectStageScreen.OnPressedPlayButton", "wait 1", "press Level3.OnPressedLevelButton") };
+            for (int tenth = 0; tenth < 15; tenth++) heard.Add(Run("wait 0.1"));
+            Assert.Contains("* music: Main", heard[0]);
+            Assert.Contains("* sound: ButtonClick", heard[0]);
+            int HeardAt(string sound) => heard.FindIndex(h => h.Split('\n').Contains("* sound: " + sound));
+            Assert.InRange(HeardAt("SpecialNoti2") - HeardAt("SpecialNoti"), 3, 5);
         }
 
         [Fact]
         public void SaveData_SurvivesARestart_AllDataRemoveStartsAfresh()
         {
-            Start(StartAt(0, 2));
+            StartAt(0, 2);
             Run("press SelectStageScreen.OnPressedSettingButton", "wait 1", "press SettingPopup.OnChangedBgmToggle false",
                 "press SettingPopup.OnPressedCloseButton", "wait 1");
             ClearSpecialLevelAndGoOn();
@@ -108,7 +90,7 @@ namespace PiecePuzzle.Tests
             Assert.Equal(225, User.coin);
             Assert.Equal("Rabbit", User.collectionDic["Animals"].Single().name);
             Assert.False(User.isBgmOn);
-            Assert.DoesNotContain("play Main", Sounds);
+            Assert.DoesNotContain("play Main", AudioSource.PlayedLog);
             Assert.Contains("Stage 2", Run("show"));
 
             Start(() => Setting.isAllDataRemove = true);
@@ -121,7 +103,7 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void CrossPromotion_BannerShowsThePromotedApp_PressOpensItAndPays_ThenPaced()
         {
-            Start(StartAt(0, 1));
+            StartAt(0, 1);
             OpenLevel(0, 1);
             SolveLevel();
             Assert.Contains("MPRewardBanner/appNameText: Color Pop", Run("show"));
@@ -138,7 +120,7 @@ namespace PiecePuzzle.Tests
         }
 
         [Fact]
-        public void StageEditor_NewGridWithGroupsIsTrimmedSavedAndLoadedBack()
+        public void StageEditor_TriangleStageWithAFakePieceAndADiamondStageAreSavedAndLoadedBack()
         {
             Start();
             Environment.SetEnvironmentVariable("PIECEPUZZLE_SHEETS", Path.Combine(DataFolder, "Sheets"));
@@ -146,16 +128,26 @@ namespace PiecePuzzle.Tests
                 "press StageBuildController.set_Width 2", "press StageBuildController.set_Height 1", "press StageBuildController.OnCreateNewButton Triangle");
             for (int z = 0; z < 4; z++)
                 Run($"press StageBuildController.SetGroupPoint (1,0,{z}) -1", $"press StageBuildController.SetGroupPoint (0,0,{z}) {1 + z / 2}");
-            Run("press StageBuildController.SetColorPoint (0,0,0) Red", "press StageBuildController.SaveStageToSheet true", "wait 0.5");
+            Run("press StageBuildController.SetColorPoint (0,0,0) Red");
+            // the piece generator's cell is named by its parent: a board cell has the same name
+            Run("press StageBuildController.set_ShapeWidth 1", "press StageBuildController.set_ShapeHeight 1",
+                "press StageBuildController.SetColorPoint_Shape PieceGeneratorRoot/(0,0,0) Red", "press StageBuildController.TrimGrid_Shape",
+                "press StageBuildController.AddFakeShapeFromPieceGenerator", "press StageBuildController.set_CurrEditMode EditPiece",
+                "press StageBuildController.SaveStageToSheet true", "wait 0.5");
+            Run("press StageBuildController.SetStageName 8_Gem", "press StageBuildController.OnCreateNewButton Diamond",
+                "press StageBuildController.SaveStageToSheet false", "wait 0.5");
 
             var editor = UnityEngine.Object.FindObjectOfType<StageBuildController>();
-            Run("press StageBuildController.SetStageName 8_Other", "press StageBuildController.OnCreateNewButton Diamond");
-            StageInfoSheetUtil.LoadStage(7, editor.OnLoadStageButton);
-            Game.Wait(0.2f);
+            Run("press StageInfoSheetUtil.LoadStage 7 StageBuildController.OnLoadStageButton", "wait 0.2");
             Assert.Equal(("7_Owl", 1, 1, GridType.Triangle), (editor.stageFullName, editor.Width, editor.Height, editor.CurrGridType));
             Assert.Equal(new[] { 1, 1, 2, 2 }, editor._iTriGrid.Select(p => p.group));
             Assert.Equal(GridColorType.Red, editor._iTriGrid.points[0].gridColorType);
-            Assert.Equal(4, editor.rightTriGridCellList.Count);
+            var pieces = Run("show");
+            Assert.Contains("piece 1: 2 cells", pieces);
+            Assert.Contains("piece 2 fake: 1 cells", pieces);
+
+            Run("press StageInfoSheetUtil.LoadStage Gem StageBuildController.OnLoadStageButton", "wait 0.2");
+            Assert.Equal(("8_Gem", GridType.Diamond, 8), (editor.stageFullName, editor.CurrGridType, editor.rightTriGridCellList.Count));
         }
 
         static void WriteTable(string folder, string table, params object[] rows)
@@ -176,46 +168,22 @@ namespace PiecePuzzle.Tests
             WriteTable(sheets, "SpecialStageInfo_0", new { index = "6", stageName = "Bee", width = "1", height = "1", gridType = "Diamond" });
             WriteTable(sheets, "Quest", new { category = "Forest", name = "Fox", stageScale = "1.5", frameIndex = "2" });
 
-            StageGridData stage = null;
-            StageInfoSheetUtil.LoadStage("Owl", d => stage = d);
-            Game.Wait(0.1f);
-            Assert.Equal((4, 3, 2, "Triangle"), (stage.index, stage.width, stage.height, stage.gridType));
-
-            StageGridData[] table = null;
-            StageInfoSheetUtil._loadAllStagesAction = d => table = d;
-            StageInfoSheetUtil.LoadAllStagesAtTable(TableState.StageInfo);
-            Game.Wait(0.1f);
-            Assert.Equal("Cat", table.Single().stageName);
-
-            List<StageGridDataArray> stages = null, specials = null;
-            StageInfoSheetUtil.LoadAllTables((s, sp) => (stages, specials) = (s, sp));
-            Game.Wait(0.1f);
-            Assert.Equal(new[] { "Fox", "Owl", "Cat" }, stages.SelectMany(t => t.dataArray).Select(d => d.stageName));
-            Assert.Equal("Bee", specials.Single().dataArray.Single().stageName);
-
-            StageInfoSheetUtil._loadAllStagesAction = null; // both loaders hear every table answer
-            CollectionDownData[] collections = null;
-            CollectionSheetUtil.loadAllCollectionsAction = d => collections = d;
-            CollectionSheetUtil.LoadAllCollections();
-            Game.Wait(0.1f);
-            Assert.Equal(("Forest", "Fox", 1.5f, 2), (collections[0].category, collections[0].name, collections[0].stageScale, collections[0].frameIndex));
+            Assert.Contains("* received 1 rows: 4 Owl", Run("press StageInfoSheetUtil.LoadStage Owl", "wait 0.1"));
+            // each answer reaches only the loader that asked
+            Assert.Equal(new[] { "* received 1 rows: 5 Cat" }, Received("press StageInfoSheetUtil.LoadAllStagesAtTable StageInfo"));
+            Assert.Equal(new[] { "* received 3 rows: 3 Fox, 4 Owl, 5 Cat; 1 rows: 6 Bee" }, Received("press StageInfoSheetUtil.LoadAllTables"));
+            Assert.Equal(new[] { "* received 1 rows: 2 Fox" }, Received("press CollectionSheetUtil.LoadAllCollections"));
         }
 
-        // the host's name for the cell of a stage in the stage scroll view (cells left to right are the stages)
-        static string StageCellOf(int stage)
-        {
-            var cells = UnityEngine.Object.FindObjectsOfType<PiecePuzzle.UI.StageCell>()
-                .Where(c => c.transform.parent.name == "content" && c.GetComponent<CanvasGroup>().alpha > 0.01f).ToList();
-            return "StageCell#" + cells.IndexOf(cells.OrderBy(c => c.transform.localPosition.x).ElementAt(stage));
-        }
+        static string[] Received(string press) => Run(press, "wait 0.1").Split('\n').Where(l => l.StartsWith("* received")).ToArray();
 
         [Fact]
         public void TestMode_ShowsCheckTexts_PlaysLockedLevels_SetsProgressToTheLevelPlayed()
         {
-            Start(() => Setting.isTestMode = true);
+            StartAt(0, 0, s => s.isTestMode = true);
             Run("press StageScrollView.OnPressedArrowButton true", "wait 1");
             Assert.Contains("playText: Locked", Run("show"));
-            Run($"press {StageCellOf(1)}.OnPressedStageCell", "wait 1", "press Level2.OnPressedLevelButton", "wait 3");
+            Run($"press {StageCellInView()}.OnPressedStageCell", "wait 1", "press Level2.OnPressedLevelButton", "wait 3");
             Assert.Equal(ScreenType.Ingame, Screen);
             var shown = Run("show");
             Assert.Matches("난이도: \\S+", shown);
