@@ -146,6 +146,7 @@ namespace PiecePuzzle.Tests
             FakeStore.PayForTests = true;
             Run("press SelectStageScreen.OnPressedRemoveAdsButton");
             Assert.False(IsActive<SelectStageScreen>("removeButton"));
+            Assert.Contains("not interactable", Run("press SelectStageScreen.OnPressedRemoveAdsButton"));
             Assert.Contains("\"isRemovedAd\":true", SavedUser.Replace("\\", ""));
             OpenLevel(0, 0);
             SolveLevel();
