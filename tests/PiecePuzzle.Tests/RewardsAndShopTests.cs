@@ -40,7 +40,8 @@ namespace PiecePuzzle.Tests
             Run("press GetCollectionPopup.OnPressedCloseButton", "wait 2");
             Assert.Equal(new[] { PopupType.CollectionCompletePopup }, Popups);
             Assert.Contains("categoryText: Animals", Run("show"));
-            Run("press CollectionCompletePopup.OnPressedCloseButton", "wait 2");
+            // a second tap during the closing animation is ignored
+            Run("press CollectionCompletePopup.OnPressedCloseButton", "wait 0.1", "press CollectionCompletePopup.OnPressedCloseButton", "wait 2");
             Assert.Equal(ScreenType.Result, Screen);
             Assert.Contains("ResultScreen/getCoinText: +25", Run("show"));
             Assert.Equal(100 + 5 + 20 + 100, User.coin);
