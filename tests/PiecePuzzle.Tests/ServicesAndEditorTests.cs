@@ -31,7 +31,9 @@ namespace PiecePuzzle.Tests
         [Fact]
         public void Notifications_ScheduledOnPauseAndQuit_CancelledOnResume_RateAlertAfterStageClear()
         {
-            StartAt(0, 2);
+            // a push left scheduled by the last run is cancelled at the start
+            StartAt(0, 2, s => NPBinding.NotificationService.ScheduleLocalNotification(new CrossPlatformNotification { FireDate = DateTime.Now.AddDays(1) }));
+            Assert.Empty(Pushes);
             Run("pause on");
             Assert.Equal(new[] { 1.0, 3, 7 }, Pushes.Select(n => Math.Round((n.FireDate - DateTime.Now).TotalDays)));
             Run("pause off");

@@ -16,9 +16,9 @@ namespace MP.BoomThrow.Native
             NPBinding.NotificationService.RegisterNotificationTypes(NotificationType.Alert | NotificationType.Badge |
                                                                     NotificationType.Sound);
             
+            _isInit = true;
             CancelAll();
             NPBinding.NotificationService.RegisterForRemoteNotifications();
-            _isInit = true;
         }
 
         private CrossPlatformNotification CreateNotification(long _fireAfterSec,
