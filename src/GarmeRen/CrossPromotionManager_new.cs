@@ -124,7 +124,7 @@ namespace GarmeRen
                     timer.Start();
                     StartCoroutine(DownloadIntersitial());
                     
-                    while(!interDownloadDone||timer.Elapsed.Seconds<2)
+                    while(!interDownloadDone && timer.Elapsed.TotalSeconds<2)
                     {
                         Debug.Log($"Mili: {timer.Elapsed.Milliseconds}");
                         yield return null;
@@ -152,6 +152,8 @@ namespace GarmeRen
                         SetNewIntersitial(crossIntersitial, isShowInterNow);
                 }
             }
+            if (downBanner)
+                yield return DownloadBanner();
             bannerDownloadDone = true;
             
         }
@@ -200,20 +202,24 @@ namespace GarmeRen
             }
         }
 
+        // a cancel stops the waits already running
+        private int intersitialCancelCount;
+
         public IEnumerator WaitforShowIntersitial()
         {
-            while (!interDownloadDone)
+            int cancelCount = intersitialCancelCount;
+            while (!interDownloadDone && cancelCount == intersitialCancelCount)
             {
                 yield return null;
             }
 
-            if (crossIntersitial != null)
+            if (crossIntersitial != null && cancelCount == intersitialCancelCount)
                 crossIntersitial.ShowIntersitial();
         }
 
         public void CancelIntersitial()
         {
-            StopCoroutine(WaitforShowIntersitial());
+            intersitialCancelCount++;
             if (crossIntersitial != null) crossIntersitial.OnPressedCloseButton();
         }
 
@@ -278,7 +284,7 @@ namespace GarmeRen
             yield return DownloadString(downloadLink);
             if (curDownloadString != null)
             {
-                string[] splitStr = curDownloadString.Split(new[] {'\n'});
+                string[] splitStr = curDownloadString.Split(new[] {'\n', '\r'}, System.StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < splitStr.Length; i++)
                 {
                     if (splitStr[i] == Application.productName)
@@ -331,6 +337,8 @@ namespace GarmeRen
                         break;
                     case "app_link":
                         yield return DownloadString(downloadLink);
+                        if (curDownloadString == null)
+                            break;
                         string[] split = curDownloadString.Split('\n');
                         if (split.Length >= 2)
                         {
@@ -374,6 +382,8 @@ namespace GarmeRen
                         break;
                     case "app_link":
                         yield return DownloadString(downloadLink);
+                        if (curDownloadString == null)
+                            break;
                         string[] split = curDownloadString.Split('\n');
                         if (split.Length >= 2)
                         {
@@ -421,6 +431,8 @@ namespace GarmeRen
                             break;
                         case "app_link":
                             yield return DownloadString(downloadLink);
+                            if (curDownloadString == null)
+                                break;
                             string[] split = curDownloadString.Split('\n');
                             if (split.Length >= 2)
                             {
@@ -438,10 +450,11 @@ namespace GarmeRen
 
         private IEnumerator DownloadString(string downloadLink)
         {
-            curDownloadString = null;
-
-            WWW www = new WWW(downloadLink + GetTimeStamp());
+            using WWW www = new WWW(downloadLink + GetTimeStamp());
             yield return www;
+
+            // set when this download ends, so the caller reads its own result, not another coroutine's
+            curDownloadString = null;
 
             if (www.bytesDownloaded == 0)
             {
@@ -454,9 +467,10 @@ namespace GarmeRen
 
         private IEnumerator DownloadImage(string downloadLink)
         {
-            curDownloadSprite = null;
-            WWW www = new WWW(downloadLink + GetTimeStamp());
+            using WWW www = new WWW(downloadLink + GetTimeStamp());
             yield return www;
+
+            curDownloadSprite = null;
 
             if (www.bytesDownloaded == 0)
             {

@@ -6,7 +6,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly string _path;
         private readonly int _startFrame;
@@ -52,5 +52,8 @@ namespace UnityEngine
         }
 
         public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
+
+        // frees what was read
+        public void Dispose() { _bytes = null; }
     }
 }

@@ -30,6 +30,7 @@ namespace PiecePuzzle.Tests
         {
             Environment.SetEnvironmentVariable("PIECEPUZZLE_DATA", DataFolder);
             Environment.SetEnvironmentVariable("PIECEPUZZLE_SHEETS", null);
+            Environment.SetEnvironmentVariable("PIECEPUZZLE_PROMO", null);
         }
 
         // an exception the game threw is a broken job, whatever the test looked at

@@ -119,6 +119,18 @@ namespace PiecePuzzle.Tests
             SolveLevel();
             Assert.Equal(ScreenType.Result, Screen);
             Assert.DoesNotContain("MPRewardBanner", Run("show"));
+
+            // a new player, and a promoted app whose link file can't be had: its banner still comes
+            Environment.SetEnvironmentVariable("PIECEPUZZLE_DATA", Path.Combine(DataFolder, "new"));
+            var apps = Path.Combine(DataFolder, "Promotion", "ralvabex-us-v2", "general", "bannericon");
+            Directory.CreateDirectory(Path.Combine(apps, "Gem"));
+            File.WriteAllText(Path.Combine(apps, "app_name_and.txt"), "Gem");
+            File.WriteAllText(Path.Combine(apps, "Gem", "app_name.txt"), "Gem Quest");
+            Environment.SetEnvironmentVariable("PIECEPUZZLE_PROMO", Path.Combine(DataFolder, "Promotion"));
+            StartAt(0, 1);
+            OpenLevel(0, 1);
+            SolveLevel();
+            Assert.Contains("MPRewardBanner/appNameText: Gem Quest", Run("show"));
         }
 
         [Fact]
