@@ -255,6 +255,11 @@ namespace PiecePuzzle.GSFU
         public static void UpdatededData(string arg0, bool isError)
         {
             isLoading = false;
+            if (isError)
+            {
+                Debug.LogError(arg0);
+                return;
+            }
 
             LoadAllStagesAtTable(currTableState);
         }

@@ -53,8 +53,8 @@ namespace PiecePuzzle.Grid
             Vector2[] uv = new Vector2[3]
             {
                 new Vector2(0f, 0f), // 왼쪽 아래
-                new Vector2(0f, 1f), // 위쪽 중앙
-                new Vector2(1f, 1f)  // 오른쪽 아래
+                new Vector2(0.5f, 1f), // 위쪽 중앙
+                new Vector2(1f, 0f)  // 오른쪽 아래
             };
 
             // 메시의 삼각형 인덱스 정의 (3개의 정점으로 삼각형을 구성)

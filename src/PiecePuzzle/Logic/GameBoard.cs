@@ -52,7 +52,7 @@ namespace PiecePuzzle.Logic
         public void PreInit()
         {
             _cellObjectPool = new ObjectPool<RightTriGridCellBase>(_boardCellPrefab, "Cell", _boardRoot);
-            _borderObjectPool = new ObjectPool<RightTriGridCellBase>(_boardCellPrefab, "BorderCell", _borderRoot, 400, 40, false, false);
+            _borderObjectPool = new ObjectPool<RightTriGridCellBase>(_borderCellPrefab, "BorderCell", _borderRoot, 400, 40, false, false);
             _borderParentObjectPool = new ObjectPool<Transform>(_borderParentPrefab, "BorderPrefab", _borderRoot, 100, 10);
             _hintCellObjectPool = new ObjectPool<RightTriGridCellBase>(_boardCellPrefab, "HintCell", _hintRoot);
 
@@ -511,6 +511,7 @@ namespace PiecePuzzle.Logic
             // Animated Clear!
             _animator.enabled = true;
             _animator.Play("Clear", -1, 0f);
+            yield return null; // the state Play asks for is current from the next frame
             yield return new WaitForSeconds(_animator.GetCurrentAnimatorStateInfo(0).length);
             _animator.enabled = false;
         }

@@ -227,6 +227,7 @@ namespace PiecePuzzle.Native
                     _rewardSucess();
                     _rewardSucess = null;
                 }
+                _rewardFail = null;
             }
             else
             {
@@ -235,6 +236,7 @@ namespace PiecePuzzle.Native
                     _rewardFail();
                     _rewardFail = null;
                 }
+                _rewardSucess = null;
             }
 
             Debug.Log("[MELMEMEX] Reward_Ad_Close_Event");

@@ -15,12 +15,12 @@ namespace PiecePuzzle.Native
 
         public void InitGameServiceManager()
         {
-            if (NPSettings.GameServicesSettings.LeaderboardMetadataCollection != null)
+            if (NPSettings.GameServicesSettings.LeaderboardMetadataCollection != null && NPSettings.GameServicesSettings.LeaderboardMetadataCollection.Length > 0)
                 _clearStageId = NPSettings.GameServicesSettings.LeaderboardMetadataCollection[0].GlobalID;
             LoginGameService();
         }
 
-        public void LoginGameService()
+        public void LoginGameService(System.Action onSignedIn = null)
         {
             if (!NPBinding.GameServices.IsAvailable())
             {
@@ -33,6 +33,7 @@ namespace PiecePuzzle.Native
                 {
                     Debug.Log("Sign-In Successfully");
                     Debug.Log("Local User Details : " + NPBinding.GameServices.LocalUser);
+                    onSignedIn?.Invoke();
                 }
                 else
                 {
@@ -63,7 +64,9 @@ namespace PiecePuzzle.Native
         {
             if (!NPBinding.GameServices.LocalUser.IsAuthenticated)
             {
-                LoginGameService();
+                // shown once the sign-in has finished
+                LoginGameService(() => ShowHighScoreRanking(rankingBoardType));
+                return;
             }
         
             switch (rankingBoardType)

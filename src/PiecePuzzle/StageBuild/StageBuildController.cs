@@ -597,6 +597,7 @@ namespace PiecePuzzle.StageBuild
             var groupIndexList = GameUtil.StageToGroupList(_iTriGrid);
             
             var spawnCnt = groupIndexList.Count;
+            var fakePointsList = new List<RightTriPoint[]>();
             foreach (var info in _iTriGrid.fakeShapeInfoList)
             {
                 var stageGridData = new StageGridData()
@@ -632,6 +633,7 @@ namespace PiecePuzzle.StageBuild
                     }
                     fakeShapePointList.Add(tempGrid.GetCellPointByIdx(i));
                 }
+                fakePointsList.Add(pointInfoList);
                 groupIndexList.Add(fakeShapePointList);
             }
 
@@ -656,7 +658,7 @@ namespace PiecePuzzle.StageBuild
                 
                 if (spawnCnt <= arrIndex)
                 {
-                    fakePoints = GameUtil.PointJsonTo(_iTriGrid.fakeShapeInfoList[arrIndex - spawnCnt].points);
+                    fakePoints = fakePointsList[arrIndex - spawnCnt];
                     isFakeShape = true;
                 }
                 

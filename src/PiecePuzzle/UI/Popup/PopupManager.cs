@@ -163,6 +163,8 @@ namespace PiecePuzzle.UI.Popup
             if (PopupStack.Count == 0 && PopupQueue.Count > 0)
             {
                 var queuedPopup = PopupQueue.Dequeue();
+                if (_popupDic[hidingPopup].isDimming && !_popupDic[queuedPopup].isDimming) //큐의 팝업이 딤을 쓰지 않으면 남은 딤을 닫아준다
+                    PopDimming();
                 ShowPopup(queuedPopup);
             }
             else //딤이 열린 상황에 팝업이 더 열리면 딤은 다시 쌓아준다. 따라서 맨 위의 팝업의 딤을 닫아준다.
