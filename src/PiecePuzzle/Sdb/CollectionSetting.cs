@@ -65,7 +65,7 @@ namespace PiecePuzzle.Sdb
             if (!string.IsNullOrEmpty(dataCategory))
             {
                 return collectionDictionary[dataCategory].collectionDatas.Find(
-                    collName => collName.name == collectionName);
+                    data => data.name == collectionName);
             }
             foreach (KeyValuePair<string,CollectionDataList> valuePair in collectionDictionary)
             {
