@@ -204,7 +204,7 @@ namespace PiecePuzzle.Logic
 
         public void OnPointerDownShape(Shape shape)
         {
-            var isChangeJullaedBefore = false;
+            var wasLanded = false;
             foreach (var shapeCell in shape.ShapeCellList)
             {
                 shapeCell.IsLanded = false;
@@ -216,12 +216,12 @@ namespace PiecePuzzle.Logic
 
                     gridCell.ShapeId = -1;
                     gridCell.IsLanded = false;
-                    isChangeJullaedBefore = true;
+                    wasLanded = true;
                 }
                     
             }
 
-            if (isChangeJullaedBefore)
+            if (wasLanded)
                 LandedShapeCount--;
         }
         
@@ -329,11 +329,11 @@ namespace PiecePuzzle.Logic
             {
                 _lastFitGridCellList = _fitBlockPosList;
 
-                int shapeIdStartAt0 = 0;
+                int shapeCellIdx = 0;
                 
                 foreach (var fitCell in _lastFitGridCellList)
                 {
-                    fitCell.SetCellColor(shape.ShapeCellList[shapeIdStartAt0++].GetDefaultColor().WithAlpha(0.5f));
+                    fitCell.SetCellColor(shape.ShapeCellList[shapeCellIdx++].GetDefaultColor().WithAlpha(0.5f));
                 }
             }
         }

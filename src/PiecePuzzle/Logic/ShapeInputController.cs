@@ -56,7 +56,7 @@ namespace PiecePuzzle.Logic
                         return;
                     }
 
-                    if (((Component)shapeHit.transform).GetComponent<IPointerDownShape>() is { } pShape)
+                    if (shapeHit.transform.GetComponent<IPointerDownShape>() is { } pShape)
                     {
                         pShape.OnPointerDown(shapeHit.point);
                     }
@@ -76,7 +76,7 @@ namespace PiecePuzzle.Logic
                                 return;
                             }
 
-                            if (((Component)shapeHit.transform).GetComponent<IDraggingShape>() is { } dShape)
+                            if (shapeHit.transform.GetComponent<IDraggingShape>() is { } dShape)
                             {
                                 dShape.OnDragging(shapeHit.point);
                             }
@@ -120,7 +120,7 @@ namespace PiecePuzzle.Logic
                     return;
                 }
 
-                if (((Component)shapeHit.transform).GetComponent<IPointerDownShape>() is { } pShape)
+                if (shapeHit.transform.GetComponent<IPointerDownShape>() is { } pShape)
                 {
                     pShape.OnPointerDown(shapeHit.point);
                 }
@@ -139,7 +139,7 @@ namespace PiecePuzzle.Logic
                         return;
                     }
 
-                    if (((Component)shapeHit.transform).GetComponent<IDraggingShape>() is { } dShape)
+                    if (shapeHit.transform.GetComponent<IDraggingShape>() is { } dShape)
                     {
                         dShape.OnDragging(shapeHit.point);
                     }

@@ -108,18 +108,18 @@ namespace PiecePuzzle.Logic
             int fakeCount = 0;            
             foreach (var group in groupList)
             {
-                var shapeTrs = _shapeObjectPool.Pop();
-                shapeTrs.transform.SetParent(_shapeTrs);
+                var shape = _shapeObjectPool.Pop();
+                shape.transform.SetParent(_shapeTrs);
 
                 int minX = 99, maxX = 0, minY = 99, maxY = 0;
                 var shapeCells = new List<RightTriGridCell>();
                 var shapeGridPoints = new List<RightTriPoint>();
 
-                RightTriPoint[] fakePoint = null;
+                RightTriPoint[] fakePoints = null;
                 bool isFake = false;
                 if (realCount <= groupCount)
                 {
-                    fakePoint = GameUtil.PointJsonTo(curStageGrid.fakeShapeInfoList[groupCount - realCount].points);
+                    fakePoints = GameUtil.PointJsonTo(curStageGrid.fakeShapeInfoList[groupCount - realCount].points);
                     isFake = true;
                 }
 
@@ -127,7 +127,7 @@ namespace PiecePuzzle.Logic
                 {
                     var point = group[i];
                     // fake point processing
-                    var shapeGridPoint = fakePoint != null ? fakePoint[i] : curStageGrid[point];
+                    var shapeGridPoint = fakePoints != null ? fakePoints[i] : curStageGrid[point];
 
                     shapeGridPoints.Add((RightTriPoint)shapeGridPoint.Clone());
                     var shapeCell = _cellObjectPool.Pop();
@@ -166,7 +166,7 @@ namespace PiecePuzzle.Logic
                 shapeSpawnPos.y -= _gameBoard.transform.localPosition.y;
 
                 // Init shape
-                shapeTrs.InitShape(this, new CellSpawnInfo()
+                shape.InitShape(this, new CellSpawnInfo()
                 {
                     iTriGrid = curStageGrid,
                     shapeCellList = shapeCells,
@@ -182,7 +182,7 @@ namespace PiecePuzzle.Logic
                     spawnLocalScale = scale
                 }, _gameBoard.OnPointerDownShape, _gameBoard.OnDraggingBoard, _gameBoard.OnCheckingBoard);
 
-                _currShapeList.Add(shapeTrs);
+                _currShapeList.Add(shape);
                 groupCount++;
                 if (isFake) fakeCount++;
             }
