@@ -58,8 +58,7 @@ namespace PiecePuzzle.UI
             var stageGridList = stageSetting.allStageList;
 
 
-            var cs = SdbManager.GetSdbOrNull<ColorSetting>();
-            _stageColorDic = cs.stageColorDic;
+            _stageColorDic = SdbManager.GetSdbOrNull<ColorSetting>().stageColorDic;
 
             _stageCellPool = new Stack<StageCell>();
             _usingStageCellList = new List<StageCellInfo>();
@@ -179,16 +178,16 @@ namespace PiecePuzzle.UI
             {
                 _usingStageCellList.RemoveAll(info =>
                 {
-                    var flag = false;
+                    var isNearPivot = false;
                     for (var i = pivotIdx - 1; i <= pivotIdx + 1; i++)
                     {
-                        if (i < 0 || i > _stageCellDataList.Count - 1) continue;;
-                        if (i != info.cellIdx) continue; ;
-                        flag = true;
+                        if (i < 0 || i > _stageCellDataList.Count - 1) continue;
+                        if (i != info.cellIdx) continue;
+                        isNearPivot = true;
                         break;
                     }
 
-                    if (flag)
+                    if (isNearPivot)
                     {
                         return false;
                     }
@@ -203,15 +202,15 @@ namespace PiecePuzzle.UI
             {
                 if (i < 0 || i > _stageCellDataList.Count - 1) continue;
 
-                var flag = false;
+                var hasIdx = false;
                 foreach (var cellInfo in _usingStageCellList)
                 {
                     if (cellInfo.cellIdx != i) continue;
-                    flag = true;
+                    hasIdx = true;
                     break;
                 }
 
-                if (flag) continue;
+                if (hasIdx) continue;
                 
                 var stageCell = _stageCellPool.Pop();
                 stageCell.InitStageCell(_stageCellDataList[i], _cellLocalPosList[i]);

@@ -65,11 +65,11 @@ namespace PiecePuzzle.UI.Popup
 
         private Stack<CollectionCell> _collectionCellPool = null;
 
-        private List<CollectionCellInfo> _usingStageCellList = null;
+        private List<CollectionCellInfo> _usingCollectionCellList = null;
 
         private List<KeyValuePair<string, CollectionDataList>> collectionList = null;
 
-        private List<CollectionCellModel> _stageCellDataList = null;
+        private List<CollectionCellModel> _collectionCellDataList = null;
 
         private float[] _wayXPoints = null;
         private int _currIdx = 0, _nextIdx = 0;
@@ -92,9 +92,9 @@ namespace PiecePuzzle.UI.Popup
             var frameDic = SdbManager.GetSdbOrNull<FrameSetting>().frameDictionary;
 
             _collectionCellPool = new Stack<CollectionCell>();
-            _usingStageCellList = new List<CollectionCellInfo>();
+            _usingCollectionCellList = new List<CollectionCellInfo>();
 
-            _stageCellDataList = new List<CollectionCellModel>();
+            _collectionCellDataList = new List<CollectionCellModel>();
 
             _wayXPoints = new float[collectionList.Count];
 
@@ -114,7 +114,7 @@ namespace PiecePuzzle.UI.Popup
                     var collectionData = collectionDataList.collectionDatas[j];
                     var stageLevel = stageSetting.GetCollectionStageLevel(collectionData.name);
 
-                    var struct_collectionInfo = new CollectionInfo
+                    var collectionInfo = new CollectionInfo
                     {
                         mainSprite = collectionSetting.GetPortrait(collectionData.name),
                         nameString = collectionData.name,
@@ -126,10 +126,10 @@ namespace PiecePuzzle.UI.Popup
                         stageIdx = stageLevel.stageIdx
                     };
 
-                    collections[j] = struct_collectionInfo;
+                    collections[j] = collectionInfo;
                 }
 
-                _stageCellDataList.Add(new CollectionCellModel { collections = collections });
+                _collectionCellDataList.Add(new CollectionCellModel { collections = collections });
                 _wayXPoints[i] = (float)i / (collectionList.Count - 1);
 
                 var percentX = (float)spaceType / (collectionList.Count * 2);
@@ -153,7 +153,7 @@ namespace PiecePuzzle.UI.Popup
 
         public void Init(int startIdx = 0)
         {
-            startIdx = Mathf.Clamp(startIdx, 0, _stageCellDataList.Count - 1);
+            startIdx = Mathf.Clamp(startIdx, 0, _collectionCellDataList.Count - 1);
 
             _currIdx = startIdx;
             _nextIdx = startIdx;
@@ -172,20 +172,20 @@ namespace PiecePuzzle.UI.Popup
 
         private void SetContentPos(int pivotIdx, bool isFirst = false)
         {
-            _usingStageCellList.RemoveAll(info =>
+            _usingCollectionCellList.RemoveAll(info =>
             {
-                var isRemove = false;
+                var isNearPivot = false;
                 for (int i = pivotIdx - 1; i <= pivotIdx + 1; i++)
                 {
-                    if ((i < 0) || (i > _stageCellDataList.Count - 1)) continue;
+                    if ((i < 0) || (i > _collectionCellDataList.Count - 1)) continue;
                     if(i == info.cellIdx)
                     {
-                        isRemove = true;
+                        isNearPivot = true;
                         break;
                     }
                 }
 
-                if (isRemove) return false;
+                if (isNearPivot) return false;
 
                 info.collectionCell.Release();
                 _collectionCellPool.Push(info.collectionCell);
@@ -195,11 +195,11 @@ namespace PiecePuzzle.UI.Popup
             var collectionDic = GameDataManager.userInfoCache.collectionDic;
             for(int i = pivotIdx - 1; i <= pivotIdx + 1; i++)
             {
-                if ((i < 0) || (i > _stageCellDataList.Count - 1)) continue;
+                if ((i < 0) || (i > _collectionCellDataList.Count - 1)) continue;
 
                 bool hasIdx = false;
                 int usingIdx = 0;
-                foreach(var info in _usingStageCellList)
+                foreach(var info in _usingCollectionCellList)
                 {
                     if(info.cellIdx == i)
                     {
@@ -220,12 +220,12 @@ namespace PiecePuzzle.UI.Popup
                 if (!hasIdx)
                 {
                     var newCollectionCell = _collectionCellPool.Pop();
-                    newCollectionCell.InitCell(_stageCellDataList[i], collectionData, _cellLocalPosList[i]);
-                    _usingStageCellList.Add(new CollectionCellInfo { cellIdx = i, collectionCell = newCollectionCell });
+                    newCollectionCell.InitCell(_collectionCellDataList[i], collectionData, _cellLocalPosList[i]);
+                    _usingCollectionCellList.Add(new CollectionCellInfo { cellIdx = i, collectionCell = newCollectionCell });
                 }
                 else
                 {
-                    _usingStageCellList[usingIdx].collectionCell.InitCell(_stageCellDataList[i], collectionData, _cellLocalPosList[i]);
+                    _usingCollectionCellList[usingIdx].collectionCell.InitCell(_collectionCellDataList[i], collectionData, _cellLocalPosList[i]);
                 }
             }
         }
@@ -255,7 +255,7 @@ namespace PiecePuzzle.UI.Popup
             }
 
             _currIdx = _nextIdx;
-            _nextIdx = Mathf.Clamp(isNext ? _nextIdx + 1 : _nextIdx - 1, 0, _stageCellDataList.Count - 1);
+            _nextIdx = Mathf.Clamp(isNext ? _nextIdx + 1 : _nextIdx - 1, 0, _collectionCellDataList.Count - 1);
             _currVal = _wayXPoints[_nextIdx];
             StartScrollLerping(true);
         }
@@ -361,10 +361,10 @@ namespace PiecePuzzle.UI.Popup
         private void UpdateArrowEnable()
         {
             _arrows[0].enabled = (_currIdx == 0) ? false : true;
-            _arrows[1].enabled = (_currIdx == _stageCellDataList.Count - 1) ? false : true;
+            _arrows[1].enabled = (_currIdx == _collectionCellDataList.Count - 1) ? false : true;
 
             _arrowIcons[0].enabled = (_currIdx == 0) ? false : true;
-            _arrowIcons[1].enabled = (_currIdx == _stageCellDataList.Count - 1) ? false : true;
+            _arrowIcons[1].enabled = (_currIdx == _collectionCellDataList.Count - 1) ? false : true;
         }
     }
 }

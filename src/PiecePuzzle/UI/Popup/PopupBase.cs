@@ -21,7 +21,6 @@ namespace PiecePuzzle.UI.Popup
         public override void PreInit()
         {
             base.PreInit();
-            base.PreInit();
             IsShown = false;
             _canvasHeight = DeviceUtil.GetResolutionCanvasSize(new Vector2(1080, 1920), -1).y;
             gameObject.SetActive(true);

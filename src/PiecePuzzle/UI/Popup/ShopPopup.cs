@@ -104,8 +104,7 @@ namespace PiecePuzzle.UI.Popup
 
         public void UpdateCoolDown(TimeSpan leftTime)
         {
-            string result = $"{leftTime.Hours:D2}:{leftTime.Minutes:D2}:{leftTime.Seconds:D2}";
-            _freeAdText.text = result;
+            _freeAdText.text = $"{leftTime.Hours:D2}:{leftTime.Minutes:D2}:{leftTime.Seconds:D2}";
         }
 
         private void OnChangedRewardAvailablity(bool isAvailable)
