@@ -84,16 +84,16 @@ namespace PiecePuzzle.GSFU
 
         public static void AddStage(Grid.ITriGrid saveGrid)
         {
-            GridPointWrapper wrapper = new GridPointWrapper
+            GridPointWrapper pointWrapper = new GridPointWrapper
             {
                 points = saveGrid.points
             };
-            ShapeTrsWrapper wrapper2 = new ShapeTrsWrapper
+            ShapeTrsWrapper shapeTrsWrapper = new ShapeTrsWrapper
             {
                 shapes = saveGrid.shapeTrsInfoList.ToArray()
             };
 
-            FakeShapeWrapper wrapper3 = new FakeShapeWrapper
+            FakeShapeWrapper fakeShapeWrapper = new FakeShapeWrapper
             {
                 fakeShapeInfos = saveGrid.fakeShapeInfoList.ToArray()
             };
@@ -106,10 +106,10 @@ namespace PiecePuzzle.GSFU
                 width = saveGrid.width,
                 height = saveGrid.height,
                 difficulty = saveGrid.difficulty,
-                points = JsonUtility.ToJson(wrapper),
-                shapeTrss = JsonUtility.ToJson(wrapper2),
+                points = JsonUtility.ToJson(pointWrapper),
+                shapeTrss = JsonUtility.ToJson(shapeTrsWrapper),
                 gridType = saveGrid.gridType.ToString(),
-                fakeShapes = JsonUtility.ToJson(wrapper3),
+                fakeShapes = JsonUtility.ToJson(fakeShapeWrapper),
                 checkDone = saveGrid.checkDone,
             };
 
@@ -252,12 +252,12 @@ namespace PiecePuzzle.GSFU
             }
         }
 
-        public static void UpdatededData(string arg0, bool isError)
+        public static void UpdatededData(string message, bool isError)
         {
             isLoading = false;
             if (isError)
             {
-                Debug.LogError(arg0);
+                Debug.LogError(message);
                 return;
             }
 

@@ -980,7 +980,7 @@ namespace PiecePuzzle.StageBuild
             RefreshGridData();
         }
 
-        bool IsShape(ShapeForEditor shape)
+        bool IsFakeShape(ShapeForEditor shape)
         {
             return shape.IsFakeShape;
         }
