@@ -1,4 +1,4 @@
-// One test a job of shared/JOBS.md, started as the user starts the game.
+// The start and a level played through, as the user starts and plays the game.
 using System.Linq;
 using PiecePuzzle.Structs;
 using VoxelBusters.NativePlugins;

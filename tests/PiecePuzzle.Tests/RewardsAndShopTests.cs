@@ -1,4 +1,4 @@
-// Tests jobs 10-17: special levels and collections, result screen, collection popup, shop, settings, remove ads, ranking and ads.
+// Special levels and collections, result screen, collection popup, shop, settings, remove ads, ranking and ads.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 2-4 and 6-9 of shared/JOBS.md: browse and choose stages and levels, the tutorial, hints, reset and the back key.
+// Browse and choose stages and levels, the tutorial, hints, reset and the back key.
 using System.Linq;
 using PiecePuzzle.Host;
 using PiecePuzzle.Logic;

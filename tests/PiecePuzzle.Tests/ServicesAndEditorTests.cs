@@ -1,4 +1,4 @@
-// Tests of jobs 18-25: notifications and the rate alert, coins display, sound, save data, cross promotion, stage editor, sheets, test mode.
+// Notifications and the rate alert, coins display, sound, save data, cross promotion, stage editor, sheets, test mode.
 using System;
 using System.Collections.Generic;
 using System.IO;
